@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public enum CardType
+{
+ Unit, //0
+ Action //1
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace PropertyChanged
+{
+    internal sealed class DoNotNotifyAttribute : Attribute
+    {
+    }
+}

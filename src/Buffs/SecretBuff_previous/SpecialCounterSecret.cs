@@ -1,0 +1,23 @@
+using UnityEngine;
+using Fusion;
+using UnityEngine.SocialPlatforms;
+
+public class SpecialCounterSecret : Secret
+{
+    public override BuffTypes BuffType => BuffTypes.Secret;
+
+    public SpecialCounterSecret(IBuffSystem buffedUnit, int buffIndex, BuffApplier baff) : base(buffedUnit, buffIndex, baff)
+    {
+    }
+
+    protected override void OnAttackSecretTrigger(object o, AttackEventArgs attackEventArgs)
+    {
+        affectedUnitBuffSystem.ApplyBuff(9003);
+        ReduceCharge(1);
+    }
+
+    protected override void OnTurnEndStartTrigger(object o, TurnChangeEventArgs turnChangeEventArgs)
+    {
+        ReduceCharge(1);
+    }
+}

@@ -1,0 +1,47 @@
+using UnityEngine;
+using Fusion;
+using System.Collections.Generic;
+
+public class Card_DancerBasic:ICardAction{
+    
+    private static readonly int card_id = 7;
+    private static readonly int card_cost=1;
+    FusionGameplayPlayerController playerController;
+    public string ActionName => "Card_DancerBasic";
+
+    public int CardId{
+        get{return card_id;}
+    }
+    public int StaminaCost => card_cost;
+    public HighlightType MainHighlight => HighlightType.Ally;
+    public int SelectionCount => 1;
+    public int MandatorySelectionCount => 1;
+    public void Setup(FusionGameplayPlayerController playerController){this.playerController = playerController;}
+    public List<GridPosition> GetValidPositionsPrimitive(GridPositionFusion[] positionsSoFar){
+        List<GridPosition> validPositions = PathfindingController.Instance.FindAllUnoccupiedCellsPrimitive();
+        return validPositions;
+    }
+    public bool ValidateAction(GridPosition[] targetPositions){
+        if(targetPositions.Length > SelectionCount){
+            Debug.LogError($"Target Positions ({targetPositions.Length}) is more than max targets ({SelectionCount}");
+            return false;
+        } 
+        if(targetPositions.Length < 1){
+            Debug.LogError($"No targetPosition provided to spawn unit on");
+            return false;
+        }
+        if(!PathfindingController.Instance.IsWithinMapBounds(targetPositions[0])){
+            Debug.LogError("Not in Map Bounds");
+            return false;
+        }
+        if(PathfindingController.Instance.IsOccupiedPrimitive(targetPositions[0])){
+            Debug.LogError("Cell is Occupied");
+            return false;
+        }
+        return true;
+    }
+    public void Invoke(PlayerRef sender, GridPosition[] targetPositions){
+        NetworkObject characterNetworkObject = MainGameplayController.Instance.SpawnCharacter(targetPositions[0],sender,card_id);
+        characterNetworkObject.GetComponent<WelbevexCharacterController>().GetEntryAction().EntryInvoke(null);
+    }
+}

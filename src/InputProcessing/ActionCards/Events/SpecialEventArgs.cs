@@ -1,0 +1,9 @@
+using System;
+using Fusion;
+
+public class SpecialEventArgs : EventArgs
+{
+    public SpecialEventArgs()
+    {
+    }
+}

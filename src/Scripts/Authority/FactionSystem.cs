@@ -1,0 +1,3 @@
+public interface IFactionSystem {
+    public int Faction { get; set; }
+}

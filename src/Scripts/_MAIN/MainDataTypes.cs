@@ -1,0 +1,7 @@
+public enum InitialCardType
+{
+  ClassOne,
+  ClassTwo,
+  ClassThree,
+  Action
+}
