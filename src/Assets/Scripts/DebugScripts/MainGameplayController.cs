@@ -52,7 +52,7 @@ public class MainGameplayController : NetworkBehaviour, ITurnSystem
 
     // IsInputValid is use by every LocationActionBehaviour to determine if we need to turn on listener
     // And is used by this class to control when to end the turn (hint it starts as the listener is turned off)
-    [SerializeField] [Networked(OnChanged = nameof(OnAnimationResolvePrimitive))] private NetworkBool IsInputValid {  get; set; }
+    [SerializeField] [Networked(OnChanged = nameof(OnAnimationResolvePrimitive))] public NetworkBool IsInputValid {  get; private set; }
 
     public event EventHandler<TurnChangeEventArgs> OnTurnStart;
     public event EventHandler<TurnChangeEventArgs> OnTurnEnd;
@@ -133,8 +133,8 @@ public class MainGameplayController : NetworkBehaviour, ITurnSystem
         var playerSpawnPositions = GridGameplayController.Instance.GetReservedPlayerPositions;
         for (int i = 0; i < activePlayerRefs.Length; i++)
         {
-            SpawnPlayer(activePlayerRefs[i], playerInfo, playerSpawnPositions[i]);
             gameStartReadyCheck[activePlayerRefs[i]] = false;
+            SpawnPlayer(activePlayerRefs[i], playerInfo, playerSpawnPositions[i]);
         }
 
         var wallPositions = GridGameplayController.Instance.ReservedWallPositions;
@@ -977,7 +977,7 @@ public class MainGameplayController : NetworkBehaviour, ITurnSystem
         var unitCount = 0;
         foreach (var occtrfc in welbevexCharacterControllerReferences)
         {
-            if (occtrfc.Value.Faction == 101)
+            if (occtrfc.Value.Faction == ((PlayerRef)100).RawEncoded)
             {
                 continue;
             }

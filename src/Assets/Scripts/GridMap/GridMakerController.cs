@@ -51,6 +51,7 @@ public class GridMakerController : GridController
         newGridUpdateMethod = new(newMapModel, updateMethod);
         SetMap(newMapModel);
         GenerateFullGrid();
+        GenerateAllWalls();
         InvokeNewGridEvent(newGridUpdateMethod);
     }
 

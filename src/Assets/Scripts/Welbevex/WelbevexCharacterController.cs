@@ -35,7 +35,7 @@ public partial class WelbevexCharacterController : NetworkBehaviour, IHealthSyst
           {
                var movement = gameObject.AddComponent(movementType) as IMovementAction;
                movement.Setup(this);
-               Actions[ActionKeys.MOVE] = new List<IWelbevexAction> { movement };
+               Actions[ActionKeys.MOVEMENT] = new List<IWelbevexAction> { movement };
           }
 
           var attackType = IAttackAction.GetAttackType(AttackType);
@@ -303,7 +303,7 @@ public partial class WelbevexCharacterController : NetworkBehaviour, IHealthSyst
           int i = 0;
           while (serverBuffList.Count > i)
           {
-               if (serverBuffList[i].BuffApplierType != default(BuffApplierType)) //do not remove innate, its probably aura
+               if (serverBuffList[i].BuffApplierType != default(BuffApplier)) //do not remove innate, its probably aura
                {
                     i++;
                     continue;

@@ -17,18 +17,18 @@ public abstract class GridController : NetworkBehaviour
     [SerializeField] private GridCell floorCubePlayer;
 
     [Networked]
-    private NetworkBool gridInstantiated { get; set; }
+    protected NetworkBool gridInstantiated { get; set; }
 
     [Networked]
-    private int gridWidth {get; set;}
+    protected int gridWidth {get; set;}
 
     [Networked]
-    private int gridHeight { get; set; }
+    protected int gridHeight { get; set; }
     protected GridCell[,] gridCellArray;
     protected GridCell[] playerReservedArray;
 
     [Networked][Capacity(4)]
-    private NetworkArray<GridPositionFusion> PlayerCells { get; }
+    protected NetworkArray<GridPositionFusion> PlayerCells { get; }
 
     // ------Functions-----
     public event EventHandler<GridUpdateMethod> OnNewGridSet;
@@ -36,7 +36,7 @@ public abstract class GridController : NetworkBehaviour
     public void GenerateFullGrid()
     {
         if (!HasStateAuthority) return;
-        wallParent = new GameObject("wallParent").transform;
+        if (wallParent == null) wallParent = new GameObject("wallParent").transform;
         floorParent = new GameObject("floorParent").transform;
         DestroyAllWalls();
         DestroyGrid();
@@ -47,7 +47,7 @@ public abstract class GridController : NetworkBehaviour
         
         var playerPositions = GetMap().playerPositions;
         Debug.Assert(playerPositions.Count <= 4, "Unable to create more than 4 player reserved cells, will only use the first 4");
-        for (int i = 0; i < PlayerCells.Length; i++)
+        for (int i = 0; i < PlayerCells.Length && i < playerPositions.Count; i++)
         {
             PlayerCells.Set(i, new(playerPositions[i]));
         }

@@ -8,3 +8,7 @@ public interface ISpawnPointManagerPrototype<T> where T : Component, ISpawnPoint
 
     Transform GetNextSpawnPoint(NetworkRunner runner, PlayerRef player, bool skipIfBlocked = true);
 }
+
+public interface ISpawnPointPrototype
+{
+}

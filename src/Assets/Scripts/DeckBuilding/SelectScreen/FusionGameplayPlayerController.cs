@@ -632,7 +632,7 @@ public class FusionGameplayPlayerController : NetworkBehaviour, IFactionSystem, 
             int cardsFound = ShowAllValidCards();
 
             int combinedPositionsFound = movesFound + cardsFound;
-            GameplayCanvasController.Instance.SetEndTurnStatus((combinedPositionsFound > 0) ? GameplayCanvasController.EndTurnStatus.Primed : GameplayCanvasController.EndTurnStatus.Plain);
+            GameplayCanvasController.Instance.SetEndTurnStatus((combinedPositionsFound > 0) ? GameplayCanvasController.EndTurnStatus.Available : GameplayCanvasController.EndTurnStatus.Final);
 
         }
     }
@@ -650,7 +650,7 @@ public class FusionGameplayPlayerController : NetworkBehaviour, IFactionSystem, 
             int cardsFound = ShowAllValidCards();
 
             int combinedPositionsFound = movesFound + cardsFound;
-            GameplayCanvasController.Instance.SetEndTurnStatus((combinedPositionsFound > 0) ? GameplayCanvasController.EndTurnStatus.Primed : GameplayCanvasController.EndTurnStatus.Plain);
+            GameplayCanvasController.Instance.SetEndTurnStatus((combinedPositionsFound > 0) ? GameplayCanvasController.EndTurnStatus.Available : GameplayCanvasController.EndTurnStatus.Final);
 
         }
     }
@@ -1699,7 +1699,7 @@ public class FusionGameplayPlayerController : NetworkBehaviour, IFactionSystem, 
         int cardsFound = ShowAllValidCards();
 
         int combinedPositionsFound = movesFound + cardsFound;
-        GameplayCanvasController.Instance.SetEndTurnStatus((combinedPositionsFound > 0) ? GameplayCanvasController.EndTurnStatus.Primed : GameplayCanvasController.EndTurnStatus.Plain);
+        GameplayCanvasController.Instance.SetEndTurnStatus((combinedPositionsFound > 0) ? GameplayCanvasController.EndTurnStatus.Available : GameplayCanvasController.EndTurnStatus.Final);
 
         GameplayCanvasController.Instance.UpdateInitialSelection(cardIds);
     }

@@ -5,10 +5,10 @@ public partial class PathfindingController : NetworkBehaviour {
   private GridObject[,] pathNodeList;
   
   [Networked, Capacity(512)]
-  private NetworkArray<PathNodeFusion> pathNodeFusionList => default;
+  private NetworkArray<PathNodeFusion> pathNodeFusionList { get; }
   
-  [Networked, Capacity(8 * 2)]
-  private NetworkArray<PathNodeFusion> pathNodeFusionPlayerReservedList => default;
+  [Networked(OnChanged = nameof(OnPlayerNodeListChange)), Capacity(8 * 2)]
+  private NetworkArray<PathNodeFusion> pathNodeFusionPlayerReservedList { get; }
   
   [Networked]
   private int mapWidth { get; set; }

@@ -64,6 +64,7 @@ public abstract class Buff
         { 9002, new int[] {9002, 1} }, // Attack Counter Buff
         { 9003, new int[] {9003, 1} }, // Special Counter Buff
         { 9004, new int[] {9004, 1} }, // Player Action Counter Buff
+        { 100003, new int[] {7, 1} },   // AttackActionBlockPlayer (Ad Break)
 
         { 100000, new int[] {9, 1} },       // MoveActionBlockConstant
         { 100001, new int[] {10, 1} },      // AttackActionBlockConstant
@@ -563,7 +564,7 @@ public abstract class Buff
     public static Buff InstantiateBuff(IBuffSystem buffedUnit, int buffId, int arrayIndex)
     {
         int[] buffReference = BuffReferences[buffId];
-        BuffApplier buffApplier = buffId > 2000 ? BuffApplier.Move : buffId > 1000 ? BuffApplier.Player : BuffApplier.Item;
+        BuffApplier buffApplier = buffId > 2000 ? BuffApplier.Secret : buffId > 1000 ? BuffApplier.Aura : BuffApplier.Normal;
         int buffEffectType = buffReference[0];
 
         Buff buff = null;

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Fusion;
 using UnityEngine;
 
@@ -15,5 +16,14 @@ public class Card_Blank : ICardAction
     public void Setup(FusionGameplayPlayerController playerController)
     {
         //not required
+    }
+
+    public List<GridPosition> GetValidPositionsPrimitive(GridPositionFusion[] positionsSoFar) => new List<GridPosition>();
+
+    public bool ValidateAction(GridPosition[] targetPositions) => false;
+
+    public void Invoke(PlayerRef sender, GridPosition[] targetPositions)
+    {
+        //a blank card does nothing
     }
 }

@@ -134,7 +134,7 @@ public class Throw_AttackActionController : MonoBehaviour, IAttackAction
         float animationTotal = character.AttackAnimation();
         if (projectileController == null)
         {
-            projectileController = MainGameplayController.Instance.SpawnProjectile(0).gameObject.GetComponent<Projectile>();
+            projectileController = MainGameplayController.Instance.SpawnProjectile(1).gameObject.GetComponent<Projectile>();
         }
         yield return new WaitForSeconds(animationTotal / 8 * 3 );
         projectileController.Launch(startGridPosition.GetWorldPosition(),targetPositions[0].GetWorldPosition(),animationTotal / 8 * 5);

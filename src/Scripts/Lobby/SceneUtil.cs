@@ -1,0 +1,9 @@
+using UnityEngine.SceneManagement;
+
+public static class SceneUtil
+{
+    public static void SwitchToScene(Scenes scene)
+    {
+        SceneManager.LoadScene(scene.ToString());
+    }
+}
