@@ -42,7 +42,7 @@ public static class GameplayScene
         wall.gameObject.AddComponent<NetworkObject>();
         Set(gridController, "map", map);
         Set(gridController, "wall", wall);
-        Set(gridController, "floorCube", Cell<GridCell>("Floor"));
+        Set(gridController, "floorCube", Prefab(Cell<GridCell>("Floor").gameObject).GetComponent<GridCell>());
         GridCellPlayer playerCell = Cell<GridCellPlayer>("PlayerCell");
         Set(playerCell, "highlightVisual", Node("Highlight", playerCell.transform));
         Set(playerCell, "model", Node("Model", playerCell.transform));

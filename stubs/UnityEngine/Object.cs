@@ -40,7 +40,7 @@ namespace UnityEngine
 
         public static void Destroy(Object obj)
         {
-            if (!(obj is null) && !PendingDestroy.Contains(obj))
+            if (!(obj is null))
             {
                 PendingDestroy.Add(obj);
             }

@@ -1,0 +1,86 @@
+using System.Collections;
+using System.Linq;
+using TMPro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class MenuTests : GameTest
+{
+    [Fact]
+    public void TypedNameEntersTheLobbyMenuAndIsThereNextStart()
+    {
+        UnityPlayer.Boot("menu");
+        Play("type PlayerNameField Alice", "press EnterLobby");
+
+        Assert.Equal("Alice", PlayerInformation.PlayerName);
+        Assert.Equal("lobbyMenu", SceneManager.GetActiveScene().name);
+
+        Play("press Back");
+        Assert.Equal("menuScreen", SceneManager.GetActiveScene().name);
+        PlayerLoop.Reset();
+        UnityPlayer.Boot("menu");
+        Assert.Equal("Alice", UnityPlayer.Live<TMP_InputField>().Single().text);
+    }
+
+    [Fact]
+    public void EmptyNameGetsAGeneratedName()
+    {
+        UnityPlayer.Boot("menu");
+        Play("press EnterLobby");
+
+        Assert.Matches("^Welbevex[0-9]+$", PlayerInformation.PlayerName);
+    }
+
+    private static IEnumerator Mark(float seconds, System.Collections.Generic.List<float> at)
+    {
+        yield return new WaitForSeconds(seconds);
+        at.Add(Time.time);
+    }
+
+    [Fact]
+    public void QueuedAnimationsRunOneAfterAnotherInGameTime()
+    {
+        UnityPlayer.Boot("menu");
+        Play("join", "join", "as 1 ready", "as 2 ready", "wait 1");
+        var done = new System.Collections.Generic.List<float>();
+        float start = Time.time;
+
+        MainGameplayController.Instance.EnqueueSequentialAnimation(Mark(1f, done));
+        MainGameplayController.Instance.EnqueueSequentialAnimation(Mark(0.5f, done));
+        UnityPlayer.Wait(0.9f);
+        Assert.Empty(done);
+        UnityPlayer.Wait(1f);
+
+        Assert.Equal(2, done.Count);
+        Assert.InRange(done[0] - start, 1f, 1.2f);
+        Assert.InRange(done[1] - done[0], 0.5f, 0.7f);
+    }
+
+    private class Faulty : MonoBehaviour
+    {
+        public int Updates;
+
+        private void Update()
+        {
+            Updates++;
+            throw new System.InvalidOperationException("fault in Update");
+        }
+    }
+
+    [Fact]
+    public void AnExceptionInOneScriptDoesNotStopTheFrames()
+    {
+        UnityPlayer.Boot("menu");
+        Faulty faulty = new GameObject("Faulty").AddComponent<Faulty>();
+        Object.DontDestroyOnLoad(faulty.gameObject);
+        string logged = null;
+        Application.logMessageReceived += (text, stack, type) => logged ??= type == LogType.Exception ? text : null;
+
+        Play("type PlayerNameField Bob", "press EnterLobby");
+
+        Assert.Equal("lobbyMenu", SceneManager.GetActiveScene().name);
+        Assert.Equal(2, faulty.Updates);
+        Assert.Contains("fault in Update", logged);
+    }
+}
