@@ -1,6 +1,5 @@
 // A remote player's client: `as PLAYER ready|end|draw|card SLOT X,Y…|move X,Y X,Y|attack X,Y X,Y|special X,Y [X,Y]`
 // sends the RPC that FusionGameplayPlayerController sends for the local player.
-using System;
 using System.Linq;
 using Fusion;
 using UnityEngine;
@@ -9,43 +8,35 @@ public static class RemotePlayer
 {
     public static void Send(int player, string[] words)
     {
-        try
+        MainGameplayController game = MainGameplayController.Instance;
+        GridPositionFusion[] cells = words.Skip(words[0] == "card" ? 2 : 1).Select(Cell).ToArray();
+        GridPositionFusion[] targets = cells.Skip(1).ToArray();
+        switch (words[0])
         {
-            MainGameplayController game = MainGameplayController.Instance;
-            GridPositionFusion[] cells = words.Skip(words[0] == "card" ? 2 : 1).Select(Cell).ToArray();
-            GridPositionFusion[] targets = cells.Skip(1).ToArray();
-            switch (words[0])
-            {
-                case "ready":
-                    game.RPC_PlayerControllerReadyCheck(player);
-                    break;
-                case "end":
-                    game.RPC_EndTurn(player);
-                    break;
-                case "draw":
-                    game.RPC_DrawCard(player);
-                    break;
-                case "card":
-                    game.RPC_PlayCard(player, cells, int.Parse(words[1]));
-                    break;
-                case "move":
-                    game.RPC_MoveUnit(Unit(cells[0]), targets, player);
-                    break;
-                case "attack":
-                    game.RPC_AttackUnit(Unit(cells[0]), targets, player);
-                    break;
-                case "special":
-                    game.RPC_SpecialUnit(Unit(cells[0]), targets, player);
-                    break;
-                default:
-                    Debug.LogError("Unknown remote command: " + string.Join(' ', words));
-                    break;
-            }
-        }
-        catch (Exception e)
-        {
-            // As Unity would: the failing client logs its exception and the game goes on.
-            Debug.LogException(e);
+            case "ready":
+                game.RPC_PlayerControllerReadyCheck(player);
+                break;
+            case "end":
+                game.RPC_EndTurn(player);
+                break;
+            case "draw":
+                game.RPC_DrawCard(player);
+                break;
+            case "card":
+                game.RPC_PlayCard(player, cells, int.Parse(words[1]));
+                break;
+            case "move":
+                game.RPC_MoveUnit(Unit(cells[0]), targets, player);
+                break;
+            case "attack":
+                game.RPC_AttackUnit(Unit(cells[0]), targets, player);
+                break;
+            case "special":
+                game.RPC_SpecialUnit(Unit(cells[0]), targets, player);
+                break;
+            default:
+                Debug.LogError("Unknown remote command: " + string.Join(' ', words));
+                break;
         }
     }
 

@@ -1,8 +1,7 @@
-using System.Collections;
 using UnityEngine;
 
 /// <summary>
-/// Sits on the coffee (and alarm clock) effect prefab: how long the effect plays. The effect is gone once it has played.
+/// Sits on the coffee (and alarm clock) effect prefab: how long the effect plays.
 /// </summary>
 public class Coffee_ActionController : MonoBehaviour
 {
@@ -11,16 +10,5 @@ public class Coffee_ActionController : MonoBehaviour
     public float GetActionDuration()
     {
         return duration;
-    }
-
-    private void Start()
-    {
-        StartCoroutine(Play());
-    }
-
-    private IEnumerator Play()
-    {
-        yield return new WaitForSeconds(duration);
-        Destroy(gameObject);
     }
 }

@@ -80,6 +80,10 @@ namespace UnityEngine
             {
                 SetPositionAndRotation(worldPosition, worldRotation);
             }
+            if (parent != null && parent.gameObject.isPrefab)
+            {
+                PlayerLoop.AsPrefab(gameObject);
+            }
             PlayerLoop.SyncTree(gameObject);
         }
 

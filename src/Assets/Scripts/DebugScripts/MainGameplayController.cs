@@ -564,7 +564,7 @@ public class MainGameplayController : NetworkBehaviour, ITurnSystem
                 if(players.Length == 1)
                 {
                     Debug.Log($"GAME OVER, ONLY 1 PLAYER LEFT IN GAME");
-                    Debug.Log($"WINNER IS: {CurrentPlayerTurn}");
+                    Debug.Log($"WINNER IS: {players[0]}");
                 }
             }
             else
