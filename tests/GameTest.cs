@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Fusion;
 using Realms;
 using Unity.Services.Lobbies;
@@ -30,6 +31,25 @@ public abstract class GameTest : IDisposable
         {
             UnityPlayer.Run(command);
         }
+    }
+
+    protected static FusionGameplayPlayerController Controller(int player)
+    {
+        return UnityPlayer.Live<FusionGameplayPlayerController>().Single(c => c.Object.InputAuthority == player);
+    }
+
+    // The menu's Quick Start; remote player 2 joins and is ready. If 2 has the first turn, it plays a unit
+    // at 7,7 and ends it, so the local player 1 is on turn when this returns.
+    protected static void StartLocalMatch()
+    {
+        UnityPlayer.Boot("menu");
+        Play("wait 0.1", "press QuickStart", "wait 1", "join", "as 2 ready", "wait 1");
+        if (MainGameplayController.Instance.CurrentPlayerTurn != 1)
+        {
+            int slot = Controller(2).PlayerHand.ToList().FindIndex(id => id > 0 && id < 10000);
+            Play($"as 2 card {slot} 7,7", "wait 1", "as 2 end", "wait 1");
+        }
+        Assert.Equal(1, (int)MainGameplayController.Instance.CurrentPlayerTurn);
     }
 
     public void Dispose()
