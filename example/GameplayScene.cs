@@ -35,21 +35,7 @@ public static class GameplayScene
         {
             playerPositions = new List<GridPosition> { new GridPosition(-1, -1), new GridPosition(-1, Size + 1), new GridPosition(Size + 1, -1), new GridPosition(Size + 1, Size + 1) }
         };
-        GameObject grid = Root("GridGameplayController");
-        grid.AddComponent<NetworkObject>();
-        GridGameplayController gridController = grid.AddComponent<GridGameplayController>();
-        GridCell wall = Cell<GridCell>("Wall");
-        wall.gameObject.AddComponent<NetworkObject>();
-        Set(gridController, "map", map);
-        Set(gridController, "wall", wall);
-        Set(gridController, "floorCube", Prefab(Cell<GridCell>("Floor").gameObject).GetComponent<GridCell>());
-        GridCellPlayer playerCell = Cell<GridCellPlayer>("PlayerCell");
-        Set(playerCell, "highlightVisual", Node("Highlight", playerCell.transform));
-        Set(playerCell, "model", Node("Model", playerCell.transform));
-        Set(gridController, "floorCubePlayer", playerCell);
-        Prefab(wall.gameObject);
-        Prefab(playerCell.gameObject);
-        grid.SetActive(true);
+        MakerScenes.Grid<GridGameplayController>(map, out NetworkObject wall).gameObject.SetActive(true);
 
         GameObject game = Root("MainGameplayController");
         game.AddComponent<NetworkObject>();
@@ -60,7 +46,7 @@ public static class GameplayScene
         Set(main, "playerControllerPrefab", player.AddComponent<NetworkObject>());
         player.AddComponent<FusionGameplayPlayerController>();
         Prefab(player);
-        Set(main, "wallPrefab", wall.GetComponent<NetworkObject>());
+        Set(main, "wallPrefab", wall);
         game.SetActive(true);
 
         BuildCanvas();
@@ -108,7 +94,7 @@ public static class GameplayScene
     }
 
     // The debug console: ConsolePrint's log overlay (U) and ConsoleCommands' field (Y focuses it, Return runs it).
-    private static void BuildConsole()
+    public static void BuildConsole()
     {
         GameObject console = Root("DebugConsole");
         ConsolePrint print = console.AddComponent<ConsolePrint>();
@@ -128,7 +114,7 @@ public static class GameplayScene
     }
 
     // The character prefab: the unit with its model, animator and name/attack/range/health labels.
-    private static NetworkObject Character()
+    public static NetworkObject Character()
     {
         GameObject unit = Root("Character");
         NetworkObject networkObject = unit.AddComponent<NetworkObject>();
@@ -156,22 +142,6 @@ public static class GameplayScene
         return networkObject;
     }
 
-    // A grid cell prefab (built inactive; the caller adds what it needs, then Prefab).
-    private static T Cell<T>(string name) where T : GridCell
-    {
-        GameObject go = Root(name);
-        T cell = go.AddComponent<T>();
-        Set(cell, "meshRenderer", Renderer(name + "Mesh", go.transform));
-        GameObject mouseover = Node("Mouseover", go.transform);
-        mouseover.SetActive(false);
-        Set(cell, "mouseoverVisual", mouseover);
-        foreach (string look in new[] { "ally", "enemy", "special", "selected", "null" })
-        {
-            Set(cell, look + "Visual", new Material { name = look });
-        }
-        return cell;
-    }
-
     private static GameObject[] Slots(string name, int count, Transform canvas)
     {
         GameObject parent = Node(name + "Slots", canvas);
@@ -193,16 +163,16 @@ public static class GameplayScene
         return Prefab(card);
     }
 
-    private static MeshRenderer Renderer(string name, Transform parent)
+    public static MeshRenderer Renderer(string name, Transform parent)
     {
         MeshRenderer renderer = Add<MeshRenderer>(name, parent);
         renderer.material = new Material { name = name };
         return renderer;
     }
 
-    private static AnimationClip Clip(string name) => new AnimationClip { name = name, length = 0.5f };
+    public static AnimationClip Clip(string name) => new AnimationClip { name = name, length = 0.5f };
 
-    private static GameObject Prefab(GameObject root)
+    public static GameObject Prefab(GameObject root)
     {
         PlayerLoop.AsPrefab(root).SetActive(true);
         return root;
@@ -211,7 +181,7 @@ public static class GameplayScene
     private static string Asset(string path) => Path.Combine(Application.streamingAssetsPath, "AssetBundles/" + path);
 
     // The asset bundles are missing art: blank placeholders for each path the scripts load.
-    private static void RegisterArt()
+    public static void RegisterArt()
     {
         foreach (string unit in new[] { "martialartist", "musician", "dancer", "magician" })
         {

@@ -39,12 +39,12 @@ public static class MakerScenes
             Set(cell, "highlightVisual", Node("Highlight", go.transform));
             Set(cell, "model", Node("Model", go.transform));
         }
-        Prefab(go);
+        GameplayScene.Prefab(go);
         return cell;
     }
 
     // A scene NetworkObject holding a GridController with its cell prefabs and map.
-    public static T Grid<T>(MapModel map) where T : GridController
+    public static T Grid<T>(MapModel map, out NetworkObject wall) where T : GridController
     {
         GameObject go = Root(typeof(T).Name);
         go.AddComponent<NetworkObject>();
@@ -52,7 +52,9 @@ public static class MakerScenes
         Set(grid, "map", map);
         Set(grid, "floorCube", Cell<GridCell>("FloorCell"));
         Set(grid, "floorCubePlayer", Cell<GridCellPlayer>("PlayerCell"));
-        return Set(grid, "wall", Cell<GridCell>("WallCell"));
+        GridCell wallCell = Cell<GridCell>("WallCell");
+        wall = wallCell.gameObject.AddComponent<NetworkObject>();
+        return Set(grid, "wall", wallCell);
     }
 
     public static GameObject MainCamera<T>() where T : CameraController
@@ -67,7 +69,7 @@ public static class MakerScenes
     private static void GridMaker()
     {
         GameObject camera = MainCamera<CameraController>();
-        GridMakerController maker = Grid<GridMakerController>(new MapModel("", "", 4, 4, new List<GridPosition>()));
+        GridMakerController maker = Grid<GridMakerController>(new MapModel("", "", 4, 4, new List<GridPosition>()), out _);
 
         GameObject canvas = Root("Canvas");
         GridEditUIController edit = canvas.AddComponent<GridEditUIController>();
@@ -101,20 +103,13 @@ public static class MakerScenes
         Set(tileController, "editButton", editMap);
         Set(tileController, "mapNameText", Text("ExistingMapName", tile.transform));
         Set(tileController, "mapHeightAndWidth", Text("ExistingMapSize", tile.transform));
-        Set(list, "editTile", Prefab(tile).GetComponent<ExistingMapUIController>());
+        Set(list, "editTile", GameplayScene.Prefab(tile).GetComponent<ExistingMapUIController>());
 
         camera.SetActive(true);
         maker.gameObject.SetActive(true);
         canvas.SetActive(true);
         // As Fusion's debug start: a runner in Single mode adopts this scene and spawns its NetworkObjects.
         Node("NetworkRunner").AddComponent<NetworkRunner>().StartGame(new StartGameArgs { GameMode = GameMode.Single });
-    }
-
-    // Built inactive, then made a prefab asset (active, so its clones are).
-    public static GameObject Prefab(GameObject root)
-    {
-        PlayerLoop.AsPrefab(root).SetActive(true);
-        return root;
     }
 
     private static Slider Size(string name, Transform parent, UnityEngine.Events.UnityAction changed)
@@ -130,7 +125,7 @@ public static class MakerScenes
     // the console's SPAWN X Y ID spawns a unit through TestingMainController.
     private static void Testing()
     {
-        RegisterAnimations();
+        GameplayScene.RegisterArt();
         GameObject camera = MainCamera<TestSceneCameraController>();
         GameObject events = Root("EventSystem");
         events.AddComponent<EventSystem>();
@@ -142,77 +137,22 @@ public static class MakerScenes
         {
             playerPositions = new List<GridPosition> { new GridPosition(-1, -1), new GridPosition(-1, size + 1), new GridPosition(size + 1, -1), new GridPosition(size + 1, size + 1) }
         };
-        GridGameplayController grid = Grid<GridGameplayController>(map);
+        GridGameplayController grid = Grid<GridGameplayController>(map, out _);
         GameObject main = Root("TestingMainController");
         main.AddComponent<NetworkObject>();
-        Set(main.AddComponent<TestingMainController>(), "characterPrefab", Character());
+        Set(main.AddComponent<TestingMainController>(), "characterPrefab", GameplayScene.Character());
         GameObject runner = Root("PlayerRunner");
         runner.AddComponent<NetworkRunner>();
         GameObject staging = Root("TestingStagingController");
-        Set(staging.AddComponent<TestingStagingController>(), "playerRunnerPrefab", Prefab(runner).GetComponent<NetworkRunner>());
+        Set(staging.AddComponent<TestingStagingController>(), "playerRunnerPrefab", GameplayScene.Prefab(runner).GetComponent<NetworkRunner>());
 
-        GameObject console = Root("DebugConsole");
-        ConsolePrint print = console.AddComponent<ConsolePrint>();
-        TextMeshProUGUI log = Text("Log", console.transform);
-        GameObject background = Add<Image>("LogBackground", console.transform).gameObject;
-        Set(Set(Set(print, "text", log), "imgGO", background), "textGO", log.gameObject);
-        log.gameObject.SetActive(false);
-        background.SetActive(false);
-        ConsoleCommands commands = console.AddComponent<ConsoleCommands>();
-        TMP_InputField field = Add<TMP_InputField>("ConsoleField", console.transform);
-        Set(Set(Set(commands, "UIElement", console), "inputField", field), "consoleCommandBackground", field.gameObject.AddComponent<Image>());
-
-        foreach (GameObject go in new[] { camera, events, pathfinding, grid.gameObject, main, staging, console })
+        foreach (GameObject go in new[] { camera, events, pathfinding, grid.gameObject, main, staging })
         {
             go.SetActive(true);
         }
+        GameplayScene.BuildConsole();
     }
 
-    // The character prefab: model, animator with its seven default clips, name/attack/range/health labels.
-    private static NetworkObject Character()
-    {
-        GameObject unit = Root("Character");
-        NetworkObject networkObject = unit.AddComponent<NetworkObject>();
-        WelbevexCharacterController character = unit.AddComponent<WelbevexCharacterController>();
-        Set(character, "welbevexNetworkTransform", unit.AddComponent<NetworkTransform>());
-        GameObject model = Node("Model", unit.transform);
-        Set(character, "welbevexModel", model.transform);
-        Set(character, "characterRenderer", Renderer("Body", model.transform));
-        Animator animator = model.AddComponent<Animator>();
-        AnimationClip[] clips = new[] { "Idle", "Move", "Attack", "Special", "Hurt", "Death", "Entry" }.Select(n => Clip(n + " Generic")).ToArray();
-        animator.runtimeAnimatorController = new RuntimeAnimatorController { name = "Welbevex", animationClips = clips };
-        Set(Set(character, "welbevexAnimator", animator), "defaultClipRefs", clips);
-        GameObject labels = Node("Labels", unit.transform);
-        WelbevexInterfaceController ui = labels.AddComponent<WelbevexInterfaceController>();
-        Set(ui, "character", character);
-        foreach (string label in new[] { "name", "attackDamage", "attackRange", "health" })
-        {
-            Set(ui, label + "Value", Add<TextMeshPro>("Unit" + char.ToUpper(label[0]) + label.Substring(1), labels.transform));
-        }
-        Set(ui, "nameBackgroundMesh", Renderer("NameBackground", labels.transform));
-        Set(character, "interfaceController", ui);
-        Prefab(unit);
-        return networkObject;
-    }
-
-    private static MeshRenderer Renderer(string name, Transform parent)
-    {
-        MeshRenderer renderer = Add<MeshRenderer>(name, parent);
-        renderer.material = new Material { name = name };
-        return renderer;
-    }
-
-    private static AnimationClip Clip(string name) => new AnimationClip { name = name, length = 0.5f };
-
-    // The units' animation bundles are missing art: blank clips named as the scripts expect (MOV, ATK, SPC, IDL).
-    private static void RegisterAnimations()
-    {
-        foreach (string unit in new[] { "martialartist", "musician", "dancer", "magician" })
-        {
-            AssetBundle.Register(Path.Combine(Application.streamingAssetsPath, "AssetBundles/animations/" + unit),
-                new[] { "MOV", "ATK", "SPC", "IDL" }.Select(key => (Object)Clip(key + "_" + unit)).ToArray());
-        }
-    }
 }
 
 // Names each map tile's buttons after its map (EditArena, DeleteArena), so a player can press them by name.

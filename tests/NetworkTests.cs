@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Fusion;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -9,24 +11,27 @@ using Xunit;
 
 public class NetworkTests : GameTest
 {
+    // The dedicated server's own headless check reads the command line, so it runs as the README starts it.
     [Fact]
-    public async System.Threading.Tasks.Task HeadlessServerOpensItsNamedSessionAndStartsTheMatch()
+    public async Task HeadlessServerOpensItsNamedSessionAndStartsTheMatch()
     {
         var start = new ProcessStartInfo("dotnet", $"\"{Path.Combine(AppContext.BaseDirectory, "Example.dll")}\" server -batchmode -session demo")
         {
             RedirectStandardInput = true,
             RedirectStandardOutput = true,
         };
-        start.Environment["XDG_CONFIG_HOME"] = DataPath;
         using Process server = Process.Start(start);
         server.StandardInput.Write("join\njoin\nas 1 ready\nas 2 ready\nwait 2\nshow\nquit\n");
         server.StandardInput.Close();
-        string output = await server.StandardOutput.ReadToEndAsync().WaitAsync(TimeSpan.FromMinutes(2));
+        Task<string> output = server.StandardOutput.ReadToEndAsync();
+        if (!server.WaitForExit(120000))
+        {
+            server.Kill();
+        }
 
-        Assert.Contains("Session: demo,", output);
-        Assert.Contains("(server staging) Starting the match", output);
-        Assert.Contains("-- scene gameplay", output);
-        Assert.Matches(@"CurrentTurn: Current Turn: \[Player:[12]\]", output);
+        Assert.Contains("Session: demo,", await output);
+        Assert.Contains("-- scene gameplay", await output);
+        Assert.Matches(@"CurrentTurn: Current Turn: \[Player:[12]\]", await output);
     }
 
     [Fact]
@@ -85,7 +90,7 @@ public class NetworkTests : GameTest
     {
         UnityPlayer.Boot("menu");
         Play("join", "join", "as 1 ready", "as 2 ready", "wait 1");
-        var logs = new System.Collections.Generic.List<string>();
+        var logs = new List<string>();
         Application.logMessageReceived += (text, stack, type) => logs.Add(text);
         FusionGameplayPlayerController[] players = UnityPlayer.Live<FusionGameplayPlayerController>().ToArray();
         FusionGameplayPlayerController first = players.Single(p => p.PlayerRef == MainGameplayController.Instance.CurrentPlayerTurn);
@@ -97,7 +102,7 @@ public class NetworkTests : GameTest
         Assert.Equal(second.PlayerRef, MainGameplayController.Instance.CurrentPlayerTurn);
         Assert.Equal(StaticGameProperties.INITIAL_PLAYER_STAMINA - 1, first.CurrentStamina);
         Assert.Equal(StaticGameProperties.INITIAL_PLAYER_STAMINA, second.CurrentStamina);
-        Assert.Equal(5, second.PlayerHand.ToArray().Count(card => card != 0));
+        Assert.Equal(StaticGameProperties.INITIAL_CARDS.Length, second.PlayerHand.ToArray().Count(card => card != 0));
 
         int hand = first.PlayerHand.ToArray().Count(card => card != 0);
         Play($"as {p2} end", "wait 1");

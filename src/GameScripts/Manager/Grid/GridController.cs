@@ -181,6 +181,7 @@ public abstract class GridController : NetworkBehaviour
             new Vector3(position.x * 2, 1.5f, position.y * 2), 
             Quaternion.identity, // has to be this
             wallParent);
+        wallTemp.InitializeGridCell(position.x, position.y);
         wallTemp.OnClick += WallCell_OnClick;
     }
 
