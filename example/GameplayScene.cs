@@ -170,7 +170,7 @@ public static class GameplayScene
         return renderer;
     }
 
-    public static AnimationClip Clip(string name) => new AnimationClip { name = name, length = 0.5f };
+    public static AnimationClip Clip(string name, float length = 0.5f) => new AnimationClip { name = name, length = length };
 
     public static GameObject Prefab(GameObject root)
     {
@@ -185,7 +185,7 @@ public static class GameplayScene
     {
         foreach (string unit in new[] { "martialartist", "musician", "dancer", "magician" })
         {
-            AssetBundle.Register(Asset("animations/" + unit), new[] { "MOV", "ATK", "SPC", "IDL" }.Select(key => (Object)Clip(key + "_" + unit)).ToArray());
+            AssetBundle.Register(Asset("animations/" + unit), new[] { "MOV", "ATK", "SPC", "IDL" }.Select(key => (Object)Clip(key + "_" + unit, key == "ATK" ? 1.5f : 0.5f)).ToArray());
         }
         Effect<Coffee_ActionController>("coffee");
         Effect<Coffee_ActionController>("alarmclock");

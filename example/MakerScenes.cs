@@ -122,11 +122,13 @@ public static class MakerScenes
     }
 
     // The testing scene: TestingStagingController hosts "dummy session" on this scene, whose NetworkObjects it then spawns;
-    // the console's SPAWN X Y ID spawns a unit through TestingMainController.
+    // the console's SPAWN X Y ID spawns a unit through TestingMainController. Its camera also flies free (TestingCameraController).
     private static void Testing()
     {
         GameplayScene.RegisterArt();
         GameObject camera = MainCamera<TestSceneCameraController>();
+        camera.transform.rotation = Quaternion.Euler(45f, 0f, 0f);
+        Set(camera.AddComponent<TestingCameraController>(), "mainTransform", camera.transform);
         GameObject events = Root("EventSystem");
         events.AddComponent<EventSystem>();
         GameObject pathfinding = Root("PathfindingController");

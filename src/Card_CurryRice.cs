@@ -19,7 +19,7 @@ public class Card_CurryRice:ICardAction{
     public int StaminaCost => card_cost;
     public HighlightType MainHighlight => HighlightType.Ally;
     public int SelectionCount => 0;
-    public int MandatorySelectionCount => 1;
+    public int MandatorySelectionCount => 0;
     public string ActionName => "PlayCard_CurryRice";
     public void Setup(FusionGameplayPlayerController playerController){this.playerController = playerController;}
     public List<GridPosition> GetValidPositionsPrimitive(GridPositionFusion[] positionsSoFar){

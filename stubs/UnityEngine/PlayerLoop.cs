@@ -271,7 +271,17 @@ namespace UnityEngine
 
         public static bool GetKey(KeyCode key) => Keys.Contains(key);
 
-        public static float GetAxis(string axisName) => Axes.TryGetValue(axisName, out float value) ? value : 0f;
+        // As Unity's default Input Manager, the arrow keys drive "Horizontal" and "Vertical" unless the axis was set.
+        public static float GetAxis(string axisName)
+        {
+            if (Axes.TryGetValue(axisName, out float value))
+            {
+                return value;
+            }
+            return axisName == "Horizontal" ? Pair(KeyCode.RightArrow, KeyCode.LeftArrow) : axisName == "Vertical" ? Pair(KeyCode.UpArrow, KeyCode.DownArrow) : 0f;
+        }
+
+        private static float Pair(KeyCode positive, KeyCode negative) => (Keys.Contains(positive) ? 1f : 0f) - (Keys.Contains(negative) ? 1f : 0f);
 
         public static float GetAxisRaw(string axisName) => GetAxis(axisName);
 

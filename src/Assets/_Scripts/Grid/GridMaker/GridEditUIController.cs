@@ -35,6 +35,8 @@ public class GridEditUIController : MonoBehaviour
         MongoMapApi.Instance.OnRefresh += OnRefresh_MongoMapApi;
     }
 
+    void OnDestroy() => MongoMapApi.Instance.OnRefresh -= OnRefresh_MongoMapApi;
+
     void Update()
     {
         if (GridMakerController.Instance.GetObstacles().Count > 0)

@@ -16,6 +16,8 @@ public class MongoTemplateEditUIController : MonoBehaviour
         MongoMapApi.Instance.OnRefresh += OnRefresh_MongoMapApi;
     }
 
+    private void OnDestroy() => MongoMapApi.Instance.OnRefresh -= OnRefresh_MongoMapApi;
+
     private void Update()
     {
         if (MongoMapApi.Instance.GetMaps() != null && listMaps == null)

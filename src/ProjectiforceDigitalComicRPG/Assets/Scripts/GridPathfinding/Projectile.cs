@@ -72,7 +72,6 @@ public partial class Projectile : NetworkBehaviour
         {
             return;
         }
-        launched = true;
 
         SpawnPosition = spawnPosition;
         TargetPosition = targetPosition;
