@@ -18,11 +18,7 @@ public static class GameplayScene
     {
         RegisterArt();
 
-        GameObject camera = Root("Main Camera");
-        camera.tag = "MainCamera";
-        camera.AddComponent<Camera>();
-        camera.AddComponent<CameraController>();
-        camera.SetActive(true);
+        MakerScenes.MainCamera<CameraController>().SetActive(true);
         Root("EventSystem").AddComponent<EventSystem>().gameObject.SetActive(true);
 
         GameObject pathfinding = Root("PathfindingController");

@@ -22,8 +22,6 @@ namespace UnityEngine.SceneManagement
         private static readonly List<(Scene scene, System.Action build)> Scenes = new List<(Scene, System.Action)>();
         private static Scene active = new Scene("", -1);
 
-        internal static event System.Action<Scene> sceneLoadedInternal;
-
         public static void RegisterScene(string name, int buildIndex, System.Action build)
         {
             Scenes.RemoveAll(s => s.scene.name == name || s.scene.buildIndex == buildIndex);
@@ -50,7 +48,6 @@ namespace UnityEngine.SceneManagement
             }
             active = Scenes[index].scene;
             Scenes[index].build();
-            sceneLoadedInternal?.Invoke(active);
         }
 
         internal static void Clear()

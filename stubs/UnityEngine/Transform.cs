@@ -19,8 +19,6 @@ namespace UnityEngine
 
         internal Transform root => parentTransform is null ? this : parentTransform.root;
 
-        public int childCount => children.Count;
-
         public Vector3 localPosition
         {
             get => m_LocalPosition;
@@ -86,10 +84,6 @@ namespace UnityEngine
             }
             PlayerLoop.SyncTree(gameObject);
         }
-
-        public Transform GetChild(int index) => children[index];
-
-        public int GetSiblingIndex() => parentTransform is null ? 0 : parentTransform.children.IndexOf(this);
 
         public void SetSiblingIndex(int index)
         {
