@@ -157,17 +157,21 @@ public static class MakerScenes
 
 }
 
-// Names each map tile's buttons after its map (EditArena, DeleteArena), so a player can press them by name.
+// Names each map tile's buttons after its map (EditArena, DeleteArena; MapTileArena in the lobby settings), so a player can press them by name.
 public class MapTileNames : MonoBehaviour
 {
+    [SerializeField] private string[] names = { "Edit", "Delete" };
+
     private void LateUpdate()
     {
         foreach (Transform tile in transform)
         {
-            string map = tile.GetComponentsInChildren<TMP_Text>(true).First(t => t.name == "ExistingMapName").text.Replace(" ", "");
+            string map = tile.GetComponentsInChildren<TMP_Text>(true).First(t => t.name.EndsWith("Name")).text.Replace(" ", "");
             Button[] buttons = tile.GetComponentsInChildren<Button>(true);
-            buttons[0].name = "Edit" + map;
-            buttons[1].name = "Delete" + map;
+            for (int i = 0; i < names.Length; i++)
+            {
+                buttons[i].name = names[i] + map;
+            }
         }
     }
 }

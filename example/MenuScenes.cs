@@ -73,8 +73,10 @@ public static class MenuScenes
         tile.AddComponent<Button>().onClick.AddListener(tileController.onClick);
         PlayerLoop.AsPrefab(tile);
         Set(settings, "mapListTileControllerPrefab", tileController);
-        Transform list = Add<RectTransform>("MapList", canvas.transform);
-        Set(settings, "mapListContent", list);
+        GameObject list = new GameObject("MapList", typeof(RectTransform));
+        list.transform.SetParent(canvas.transform);
+        Set(list.AddComponent<MapTileNames>(), "names", new[] { "MapTile" });
+        Set(settings, "mapListContent", list.transform);
         Button("Maps", canvas.transform, settings.GenerateMapListContent);
         canvas.SetActive(true);
     }

@@ -34,15 +34,8 @@ public class LobbyTests : GameTest
         return Labels("LobbyCode").Single().Substring("Lobby Code: ".Length);
     }
 
-    // Another player at this computer: signs in again and starts at the menu (the room left behind stops listening).
-    private static void NextPlayer(string name)
-    {
-        UnityPlayer.Live<LobbyRoomController>().SingleOrDefault()?.CleanUpEvents();
-        Await(AuthenticationService.Instance.SignInAnonymouslyAsync());
-        SceneManager.LoadScene("menuScreen");
-        UnityPlayer.Frames(1);
-        Play($"type PlayerNameField {name}", "press EnterLobby", "press Join");
-    }
+    // Another player at this computer (the example's signin) goes to the join room.
+    private static void NextPlayer(string name) => Play("signin", "wait 0.1", $"type PlayerNameField {name}", "press EnterLobby", "press Join");
 
     private static string SessionName() => UnityPlayer.Live<NetworkRunner>().Select(r => r.SessionInfo?.Name).Where(n => n != null).Distinct().Single();
 
@@ -96,12 +89,15 @@ public class LobbyTests : GameTest
     }
 
     [Fact]
-    public void AShortCodeDoesNothingAndAFullLobbyMakesASpectator()
+    public void AShortOrUnknownCodeStaysInTheJoinRoomAndAFullLobbyMakesASpectator()
     {
         string code = HostLobby();
         NextPlayer("Bob");
-        Play($"type LobbyCodeField {code.Substring(1)}", "press Join", "wait 0.1");
+        string exception = null;
+        Application.logMessageReceived += (text, stack, type) => exception ??= type == LogType.Exception ? text : null;
+        Play($"type LobbyCodeField {code.Substring(1)}", "press Join", "wait 0.1", "type LobbyCodeField ZZZZZZ", "press Join", "wait 0.1");
         Assert.Equal("lobbyJoinRoom", Scene);
+        Assert.Null(exception);
 
         Play($"type LobbyCodeField {code}", "press Join", "wait 0.1");
         NextPlayer("Carol");

@@ -129,7 +129,9 @@ public class MapTests : GameTest
         Assert.Equal(new[] { "6 x 5", "3 x 3" }, Labels("MapTileSize"));
         Assert.Equal("Selected: Arena", Label("SelectedMap"));
 
-        UnityPlayer.Live<MapListTileController>().Last().GetComponent<Button>().onClick.Invoke();
+        Play("press MapTilePit");
         Assert.Equal("Selected: Pit", Label("SelectedMap"));
+        Play("press HostLobby", "wait 0.1");
+        Assert.Empty(UnityPlayer.Live<MapListTileController>());
     }
 }

@@ -24,7 +24,8 @@ namespace UnityEngine
             Time.deltaTime = deltaTime;
             foreach (MonoBehaviour behaviour in Behaviours())
             {
-                if (behaviour.activeAndEnabled && !behaviour.started)
+                // As in Unity, a behaviour destroyed before its first frame (in its Awake, say) never gets Start.
+                if (behaviour.activeAndEnabled && !behaviour.started && !Object.PendingDestroy.Contains(behaviour) && !Object.PendingDestroy.Contains(behaviour.gameObject))
                 {
                     behaviour.started = true;
                     if (Call(behaviour, "Start") is IEnumerator routine)

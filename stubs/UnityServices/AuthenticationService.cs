@@ -18,6 +18,9 @@ namespace Unity.Services.Authentication
     public static class AuthenticationService
     {
         public static IAuthenticationService Instance { get; internal set; } = new AnonymousAuthenticationService();
+
+        // Nobody signed in: a new copy of the game (or another player at this computer) has a sign-in service of its own.
+        public static void Reset() => Instance = new AnonymousAuthenticationService();
     }
 
     internal class AnonymousAuthenticationService : IAuthenticationService

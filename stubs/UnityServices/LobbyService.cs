@@ -67,7 +67,7 @@ namespace Unity.Services.Lobbies
         public static void Reset()
         {
             Instance = new InMemoryLobbyService();
-            AuthenticationService.Instance = new AnonymousAuthenticationService();
+            AuthenticationService.Reset();
         }
     }
 

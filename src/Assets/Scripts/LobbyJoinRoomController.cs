@@ -19,6 +19,7 @@ public class LobbyJoinRoomController : MonoBehaviour
             return;
 
         await LocalLobbyRepository.shared.JoinLobbyWithCode(lobbyCodeField.text);
+        if (!LocalLobbyRepository.shared.LobbyExists()) return;
         // If we've hit the max number of players in the lobby, join as a spectator
         if (!LocalLobbyRepository.shared.AllowMorePlayers()) {
             await LocalLobbyRepository.shared.UpdatePlayerRoleToSpectator();
