@@ -165,6 +165,31 @@ public class CardTests : GameTest
     }
 
     [Fact]
+    public void PaparazziIsPlayableWhenOnlySomeFreeCellsReachAnEnemyAndLowersItsAttack()
+    {
+        StartLocalMatch();
+        PlayCard(1, 1, "0,0");
+        EndRound();
+        WelbevexCharacterController enemy = Unit(7, 7);
+        int attack = enemy.AttackDamage;
+
+        PlayCard(1, 13, "6,7", "7,7");
+        Assert.Equal(attack - 1, enemy.AttackDamage);
+    }
+
+    [Fact]
+    public void EyeShotLeavesTheTargetOneStaminaForItsNextTurnOnly()
+    {
+        StartLocalMatch();
+        PlayCard(1, 1, "3,3");
+        FusionGameplayPlayerController other = Controller(2);
+        PlayCard(1, 10009, $"{other.CurrentPosition.X},{other.CurrentPosition.Y}");
+
+        EndRound(0, () => Assert.Equal(1, other.CurrentStamina));
+        EndRound(0, () => Assert.Equal(3, other.CurrentStamina));
+    }
+
+    [Fact]
     public void CprRevivesTheUnitKopiJabRaisesItsAttackAndAlarmClockWakesIt()
     {
         StartLocalMatch();

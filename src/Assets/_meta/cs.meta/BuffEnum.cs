@@ -8,5 +8,6 @@ public enum BuffEnum
     drink_chai = 100001,
     drink_milk = 100002,
     // Blocks a player's attack actions
-    ad_break = 100003
+    ad_break = 100003,
+    eye_shot = 100004
 }

@@ -795,7 +795,7 @@ public class FusionGameplayPlayerController : NetworkBehaviour, IFactionSystem, 
             //continue the recursion with the new position. If it matches the target length, we've found a full sequence
             GridPositionFusion[] deepCheck = PrimitiveDeepValidateActionRecursive(action, newSequence, depth + 1, targetDepth);
 
-            if (deepCheck.Length > sequence.Length)
+            if (deepCheck.Length == targetDepth)
             {
                 return deepCheck;
             }

@@ -65,6 +65,7 @@ public abstract class Buff
         { 9003, new int[] {9003, 1} }, // Special Counter Buff
         { 9004, new int[] {9004, 1} }, // Player Action Counter Buff
         { 100003, new int[] {7, 1} },   // AttackActionBlockPlayer (Ad Break)
+        { 100004, new int[] {12, -2} },  // ReplenishStaminaModifier (Eye Shot)
 
         { 100000, new int[] {9, 1} },       // MoveActionBlockConstant
         { 100001, new int[] {10, 1} },      // AttackActionBlockConstant
@@ -629,6 +630,12 @@ public abstract class Buff
                 {
                     Debug.Assert(buffReference.Length == 2, "Buff information incomplete, buff instantiation will not complete");
                     buff = new SpecialActionBlockCharacter(buffedUnit, arrayIndex, buffApplier, buffReference[1] == 1 ? true : false);
+                }
+                break;
+            case (12): // ReplenishStaminaModifierBuff
+                {
+                    Debug.Assert(buffReference.Length == 2, "Buff information incomplete, buff instantiation will not complete");
+                    buff = new ReplenishStaminaModifierBuff(buffedUnit, arrayIndex, buffApplier, buffReference[1]);
                 }
                 break;
 

@@ -81,6 +81,8 @@ public class Card_EyeShot : ICardAction
     public void Invoke(PlayerRef sender, GridPosition[] targetPositions){
         
         PathfindingController.PlayerReferences playerReferences = PathfindingController.Instance.GetPlayerReferencesOnGridPositionPrimitive(targetPositions[0]);
+        Buff eyeShot = playerReferences.BuffSystem.ApplyBuff((int)BuffEnum.eye_shot);
+        eyeShot.AddListener_OnGame(playerReferences.FusionGameplayPlayerController.PlayerRef, BuffListenerType.TurnEndStart);
         MainGameplayController.Instance.EnqueueSequentialAnimation(EyeShot());
     }
     IEnumerator EyeShot(){
