@@ -132,6 +132,28 @@ public class UnitActionTests : GameTest
     }
 
     [Fact]
+    public void ASpecialCounterCancelsTheSpecial()
+    {
+        Setup(new[] { (7, 1, 1) }, (1, 1, 2));
+        WelbevexCharacterController enemy = At(1, 2);
+        int health = enemy.CurrentHealth;
+
+        Play("key Alpha0", "click 1 1", "click 1 1", "wait 2");
+        Assert.Equal(health, enemy.CurrentHealth);
+    }
+
+    [Fact]
+    public void AnAttackCounterOnAnEnemyUnitCancelsItsAttackOnItsOwnersNextTurn()
+    {
+        Setup(new[] { (1, 1, 2) }, (1, 1, 1));
+        WelbevexCharacterController mine = At(1, 2);
+        int health = mine.CurrentHealth;
+
+        Play("key Alpha9", "press EndTurn", "wait 0.5", "as 2 attack 1,1 1,2", "wait 1");
+        Assert.Equal(health, mine.CurrentHealth);
+    }
+
+    [Fact]
     public void SicknessExpiresWithItsOwnersTurnRemoveAllBuffsKeepsTheSecretCounterWhichCountersOneAttack()
     {
         StartLocalMatch();

@@ -17,6 +17,9 @@ public class AttackCounterSecret : Secret
 
     protected override void OnTurnEndStartTrigger(object o, TurnChangeEventArgs turnChangeEventArgs)
     {
-        ReduceCharge(1);
+        if (turnChangeEventArgs.PreviousPlayer == listenedPlayerId)
+        {
+            ReduceCharge(1);
+        }
     }
 }

@@ -28,6 +28,9 @@ public class MovementCounterSecret : Secret
 
     protected override void OnTurnEndStartTrigger(object o, TurnChangeEventArgs turnChangeEventArgs)
     {
-        ReduceCharge(1);
+        if (turnChangeEventArgs.PreviousPlayer == listenedPlayerId)
+        {
+            ReduceCharge(1);
+        }
     }
 }

@@ -10,7 +10,7 @@ public class SpecialCounterSecret : Secret
     {
     }
 
-    protected override void OnAttackSecretTrigger(object o, AttackEventArgs attackEventArgs)
+    protected override void OnSpecialSecretTrigger(object o, SpecialEventArgs specialEventArgs)
     {
         affectedUnitBuffSystem.ApplyBuff(9003);
         ReduceCharge(1);
@@ -18,6 +18,9 @@ public class SpecialCounterSecret : Secret
 
     protected override void OnTurnEndStartTrigger(object o, TurnChangeEventArgs turnChangeEventArgs)
     {
-        ReduceCharge(1);
+        if (turnChangeEventArgs.PreviousPlayer == listenedPlayerId)
+        {
+            ReduceCharge(1);
+        }
     }
 }
