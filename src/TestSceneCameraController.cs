@@ -24,5 +24,7 @@ public class TestSceneCameraController : CameraController
 
         Camera.main.orthographicSize = N + padding;
 
+        basePos = transform.position;
+        maxDrift = N * 0.8f;
     }   
 }

@@ -102,6 +102,18 @@ public class MapTests : GameTest
     }
 
     [Fact]
+    public void EditedMapSetsTheSlidersSoClearedWallsKeepItsSize()
+    {
+        OpenMaker(Arena());
+        Play("press EditArena");
+        Assert.Equal(new[] { 6f, 5f }, UnityPlayer.Live<Slider>().Select(s => s.value));
+
+        Play("press ClearWalls", "press Publish");
+        Map stored = MongoMapApi.Instance.GetMaps().Single();
+        Assert.Equal((6, 5, 0), (stored.Width, stored.Height, stored.ObstaclePositions.Count));
+    }
+
+    [Fact]
     public void DeletedMapLeavesTheListAndResetsTheEditorIfEdited()
     {
         OpenMaker(Arena(), new MapModel("", "Pit", 3, 3, new List<GridPosition>()));

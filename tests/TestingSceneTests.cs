@@ -16,6 +16,9 @@ public class TestingSceneTests : GameTest
         Assert.Equal(new GridPosition(2, 2), unit.GetGridPosition());
         Assert.Equal(Occupant.Character, PathfindingController.Instance.GetOccupantOnGridPrimitive(new GridPosition(2, 2)));
         Assert.Equal(1, unit.EntryCount);
+
+        Play("type ConsoleField SPAWN 2 2 4", "key Return", "wait 0.1");
+        Assert.Contains("ConsoleField=\"\"", UnityPlayer.Show());
     }
 
     [Fact]
@@ -44,5 +47,17 @@ public class TestingSceneTests : GameTest
         Play("key W", "wait 0.02");
         Assert.Equal(0f, Vector3.Distance(start + camera.forward * 0.02f, camera.position), 4);
         Assert.Equal(45f, camera.eulerAngles.x, 3);
+    }
+
+    [Fact]
+    public void ArrowKeyMovesTheTestingCameraAStepFromItsPlace()
+    {
+        UnityPlayer.Boot("testing");
+        Transform camera = Camera.main.transform;
+        Vector3 start = camera.position;
+
+        Play("key UpArrow");
+        Assert.Equal((start.x, start.y), (camera.position.x, camera.position.y));
+        Assert.InRange(camera.position.z - start.z, 0.01f, 0.5f);
     }
 }

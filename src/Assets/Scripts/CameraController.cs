@@ -5,8 +5,8 @@ public class CameraController : MonoBehaviour
     [SerializeField] private float camSpeedMult = 4f;
     public static CameraController Instance { get; set; }
     private Camera maincam = null;
-    private Vector3 basePos = Vector3.zero;
-    private float maxDrift = 0f;
+    protected Vector3 basePos = Vector3.zero;
+    protected float maxDrift = 0f;
 
     private void Awake()
     {

@@ -89,12 +89,12 @@ public class ConsoleCommands : SimulationBehaviour
                 if (MainGameplayController.Instance==null)
                 {
                     NetworkObject char1go = TestingMainController.Instance.SpawnCharacter(new GridPosition(Xpos, Ypos), (PlayerRef)100, unitId);
-                    char1go.GetComponent<WelbevexCharacterController>().GetEntryAction().EntryInvoke(null);
+                    char1go?.GetComponent<WelbevexCharacterController>().GetEntryAction().EntryInvoke(null);
                 }
                 else
                 {
                     NetworkObject char1go = MainGameplayController.Instance.SpawnCharacter(new GridPosition(Xpos, Ypos), (PlayerRef)100, unitId);
-                    char1go.GetComponent<WelbevexCharacterController>().GetEntryAction().EntryInvoke(null);
+                    char1go?.GetComponent<WelbevexCharacterController>().GetEntryAction().EntryInvoke(null);
                 }
 
                 break;

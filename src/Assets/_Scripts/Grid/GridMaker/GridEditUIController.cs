@@ -63,7 +63,7 @@ public class GridEditUIController : MonoBehaviour
         SetPublishText(e.grid.id);
         SetMapNameField(e.grid.mapName);
 
-        if (e.updateMethod != UpdateMethod.DELETE)
+        if (e.updateMethod != UpdateMethod.DELETE && e.updateMethod != UpdateMethod.EDIT)
             return;
 
         SetWidthLabel(e.grid.width.ToString());
