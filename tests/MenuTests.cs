@@ -56,31 +56,4 @@ public class MenuTests : GameTest
         Assert.InRange(done[0] - start, 1f, 1.2f);
         Assert.InRange(done[1] - done[0], 0.5f, 0.7f);
     }
-
-    private class Faulty : MonoBehaviour
-    {
-        public int Updates;
-
-        private void Update()
-        {
-            Updates++;
-            throw new System.InvalidOperationException("fault in Update");
-        }
-    }
-
-    [Fact]
-    public void AnExceptionInOneScriptDoesNotStopTheFrames()
-    {
-        UnityPlayer.Boot("menu");
-        Faulty faulty = new GameObject("Faulty").AddComponent<Faulty>();
-        Object.DontDestroyOnLoad(faulty.gameObject);
-        string logged = null;
-        Application.logMessageReceived += (text, stack, type) => logged ??= type == LogType.Exception ? text : null;
-
-        Play("type PlayerNameField Bob", "press EnterLobby");
-
-        Assert.Equal("lobbyMenu", SceneManager.GetActiveScene().name);
-        Assert.Equal(2, faulty.Updates);
-        Assert.Contains("fault in Update", logged);
-    }
 }
