@@ -65,7 +65,7 @@ public abstract class Buff
         { 9003, new int[] {9003, 1} }, // Special Counter Buff
         { 9004, new int[] {9004, 1} }, // Player Action Counter Buff
         { 100003, new int[] {7, 1} },   // AttackActionBlockPlayer (Ad Break)
-        { 100004, new int[] {12, -2} },  // ReplenishStaminaModifier (Eye Shot)
+        { 100004, new int[] {12, -Card_EyeShot.EYESHOT_STAMINA_REDUCTION} },  // ReplenishStaminaModifier (Eye Shot)
 
         { 100000, new int[] {9, 1} },       // MoveActionBlockConstant
         { 100001, new int[] {10, 1} },      // AttackActionBlockConstant
