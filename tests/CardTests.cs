@@ -164,8 +164,11 @@ public class CardTests : GameTest
         Assert.False(other.AttackBlockedPlayer);
     }
 
-    [Fact]
-    public void PaparazziIsPlayableWhenOnlySomeFreeCellsReachAnEnemyAndLowersItsAttack()
+    // Expert Paparazzi's enemy target is optional (MandatorySelectionCount 1 of 2), yet a click on it is taken.
+    [Theory]
+    [InlineData(13, 1)]
+    [InlineData(15, 3)]
+    public void PaparazziIsPlayableWhenOnlySomeFreeCellsReachAnEnemyAndLowersItsAttack(int cardId, int reduction)
     {
         StartLocalMatch();
         PlayCard(1, 1, "0,0");
@@ -173,8 +176,8 @@ public class CardTests : GameTest
         WelbevexCharacterController enemy = Unit(7, 7);
         int attack = enemy.AttackDamage;
 
-        PlayCard(1, 13, "6,7", "7,7");
-        Assert.Equal(attack - 1, enemy.AttackDamage);
+        PlayCard(1, cardId, "6,7", "7,7");
+        Assert.Equal(attack - reduction, enemy.AttackDamage);
     }
 
     [Fact]

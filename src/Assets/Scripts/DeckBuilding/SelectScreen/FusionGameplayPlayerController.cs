@@ -752,7 +752,7 @@ public class FusionGameplayPlayerController : NetworkBehaviour, IFactionSystem, 
         //Backwards recursion:
 
         GridPositionFusion[] result = PrimitiveDeepValidateActionRecursive(action, seed, seed.Length, action.MandatorySelectionCount);
-        if (result.Length == action.MandatorySelectionCount)
+        if (result.Length >= action.MandatorySelectionCount)
         {
             return true;
         }
