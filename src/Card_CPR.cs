@@ -27,7 +27,7 @@ public class Card_CPR:ICardAction{
         var characterPositions = PathfindingController.Instance.FindAllCharactersPrimitive();
         foreach(var characterPosition in characterPositions){
             var characterRef = PathfindingController.Instance.GetCharacterReferenceOnGridPositionPrimitive(characterPosition);
-            if(playerController.Faction == characterRef.FactionSystemReference.Faction){
+            if(playerController.Faction == characterRef.FactionSystemReference?.Faction){
                 validPositions.Add(characterPosition);
             }
         }

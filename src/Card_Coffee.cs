@@ -28,7 +28,7 @@ public class Card_Coffee:ICardAction{
         var characterPositions = PathfindingController.Instance.FindAllCharactersPrimitive();
         foreach(var characterPosition in characterPositions){
             var characterRef = PathfindingController.Instance.GetCharacterReferenceOnGridPositionPrimitive(characterPosition);
-            if(playerController.Faction == characterRef.FactionSystemReference.Faction){
+            if(playerController.Faction == characterRef.FactionSystemReference?.Faction){
                 validPositions.Add(characterPosition);
             }
         }
@@ -60,12 +60,12 @@ public class Card_Coffee:ICardAction{
     }
 
     public void Invoke(PlayerRef sender, GridPosition[] targetPositions){
-        List<GridPosition> characterPositions = PathfindingController.Instance.FindAllCharactersPrimitive();
+        List<GridPosition> characterPositions = GetValidPositionsPrimitive(new GridPositionFusion[0]);
         GridPosition[] characterGridPositionArray = characterPositions.ToArray();
         var references = PathfindingController.Instance.GetAllCharacterReferenceOnGridPositionsPrimitive(characterGridPositionArray);
         for (int i = 0; i < references.Length; i++)
             {
-                if (references[i].FactionSystemReference.Faction==playerController.Faction){
+                if (references[i].FactionSystemReference?.Faction==playerController.Faction){
                     references[i].HealthSystemReference.Heal(COFFEE_HEAL);
                 }
             }

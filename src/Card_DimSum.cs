@@ -28,14 +28,14 @@ public class Card_DimSum:ICardAction{
         var characterPositions = PathfindingController.Instance.FindAllCharactersPrimitive();
         foreach(var characterPosition in characterPositions){
             var characterRef = PathfindingController.Instance.GetCharacterReferenceOnGridPositionPrimitive(characterPosition);
-            if(playerController.Faction == characterRef.FactionSystemReference.Faction){
+            if(playerController.Faction == characterRef.FactionSystemReference?.Faction){
                 validPositions.Add(characterPosition);
             }
         }
         return validPositions;
     }
     public bool ValidateAction(GridPosition[] targetPositions){
-        if(targetPositions.Length > SelectionCount){
+        if(targetPositions.Length > SelectionCount || targetPositions.Length == 0){
             Debug.LogError($"Target Positions ({targetPositions.Length}) is more than max targets ({SelectionCount}");
             return false;
         }

@@ -50,7 +50,7 @@ public class UnitActionTests : GameTest
         var passed = new List<GridPosition> { Cell(magician) };
         for (int i = 0; i < 150; i++)
         {
-            UnityPlayer.Frames(1);
+            PlayerLoop.RunFrame(i == 10 ? 1f : UnityPlayer.FrameTime); // one slow frame mid-step
             if (Cell(magician) != passed.Last())
             {
                 passed.Add(Cell(magician));
@@ -77,8 +77,8 @@ public class UnitActionTests : GameTest
         Setup(new[] { (1, 2, 4) }, (1, 3, 4));
         WelbevexCharacterController fighter = At(2, 4);
 
-        // Out of range, occupied, wall, a detour longer than the range, not your turn.
-        Play("as 1 move 2,4 2,1", "as 1 move 2,4 3,4", "as 1 move 2,4 2,5", "as 1 move 2,4 2,6", "as 2 move 3,4 3,3", "wait 0.5");
+        // Out of range, occupied, wall, a detour longer than the range, not your turn, not your unit.
+        Play("as 1 move 2,4 2,1", "as 1 move 2,4 3,4", "as 1 move 2,4 2,5", "as 1 move 2,4 2,6", "as 2 move 3,4 3,3", "as 1 move 3,4 3,3", "as 1 attack 3,4 2,4", "wait 0.5");
         Assert.Equal(new GridPosition(2, 4), fighter.GetGridPosition());
         Assert.Equal(new GridPosition(3, 4), At(3, 4).GetGridPosition());
         Assert.Equal(3, Controller(1).CurrentStamina);

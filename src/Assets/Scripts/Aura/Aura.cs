@@ -134,6 +134,11 @@ public class Aura
             return;
         }
 
+        if (!(affected is IFactionSystem affectedFaction) || affectedFaction.Faction != (auraOwner as IFactionSystem)?.Faction)
+        {
+            return;
+        }
+
         GridPosition auraOwnerPosition = auraOwner.GetGridPosition();
         GridPosition newMovedPosition = moveEventArgs.TargetPosition;
 

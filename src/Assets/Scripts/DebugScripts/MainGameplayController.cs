@@ -251,7 +251,11 @@ public class MainGameplayController : NetworkBehaviour, ITurnSystem
             else
             {
                 var movementGps = gpfs.Select(gpf => new GridPosition(gpf)).ToArray();
-                if (!movementAction.ValidateAction( movementGps))
+                if (characterController.Faction != senderPlayerController.Faction)
+                {
+                    Debug.LogError("Player attempting to move a unit that isn't theirs. Not a valid input.");
+                }
+                else if (!movementAction.ValidateAction( movementGps))
                 {
                     Debug.LogError(
                         $"Server failed to validate user request to move to {moveGpcString}. Check Previous LogError for Reason.");
@@ -306,7 +310,11 @@ public class MainGameplayController : NetworkBehaviour, ITurnSystem
             else
             {
                 var attackGps = gpfs.Select(gpf => new GridPosition(gpf)).ToArray();
-                if (!attackAction.ValidateAction(attackGps))
+                if (characterController.Faction != senderPlayerController.Faction)
+                {
+                    Debug.LogError("Player attempting to attack a unit that isn't theirs. Not a valid input.");
+                }
+                else if (!attackAction.ValidateAction(attackGps))
                 {
                     Debug.LogError($"Server failed to validate user request to attack {attackGpcString}. Perhaps there is no valid enemy to attack there?  Likely Desync");
                 }
@@ -356,7 +364,11 @@ public class MainGameplayController : NetworkBehaviour, ITurnSystem
             else
             {
                 var specialGps = gpfs.Select(gpf => new GridPosition(gpf)).ToArray();
-                if (!specialAction.ValidateAction(specialGps))
+                if (characterController.Faction != senderPlayerController.Faction)
+                {
+                    Debug.LogError("Player attempting to special a unit that isn't theirs. Not a valid input.");
+                }
+                else if (!specialAction.ValidateAction(specialGps))
                 {
                     Debug.LogError($"Server failed to validate user request to special attack on {specialGpcString}. Perhaps it isn't a valid square? Likely Desync");
                 }
@@ -428,7 +440,11 @@ public class MainGameplayController : NetworkBehaviour, ITurnSystem
     [Rpc(RpcSources.InputAuthority | RpcSources.Proxies | RpcSources.StateAuthority, RpcTargets.StateAuthority)]
     public void RPC_PlayInitialUnit(PlayerRef sender, GridPositionFusion[] targetGridPositions, int cardId)
     {
-        if (turnSystem.GetCurrentTurnCycleCount() > 0)
+        if (sender != CurrentPlayerTurn)
+        {
+            Debug.LogError("Player attempting to play an initial unit when its not their turn. Not a valid input.");
+        }
+        else if (turnSystem.GetCurrentTurnCycleCount() > 0)
         {
             Debug.LogError("Not turn 0, should not be able to call this RPC");
         }
@@ -441,7 +457,8 @@ public class MainGameplayController : NetworkBehaviour, ITurnSystem
             var playerController = playerControllerReferences[sender];
             GridPosition[] targetGriPositions = targetGridPositions.Select(gpf => new GridPosition(gpf)).ToArray();
             string gpcString = String.Join(" | ", targetGriPositions.Select(gp => gp.ToString()));
-            ICardAction card = ICardAction.GetBlank();
+            ICardAction card = Activator.CreateInstance(CardModel.GetCardData(cardId).CardAction) as ICardAction;
+            card.Setup(playerController);
             int staminaCost = card.StaminaCost;
 
             if (!card.ValidateAction(targetGriPositions))
@@ -493,6 +510,7 @@ public class MainGameplayController : NetworkBehaviour, ITurnSystem
                     var indexOfPositionToPlayUnit = generator.Next(0, randomPositions.Length);
                     var indexOfPosition = randomPositions[indexOfPositionToPlayUnit];
                     randomUnitSelected.Invoke(CurrentPlayerTurn, new GridPosition[]{indexOfPosition});
+                    playerControllerReferences[CurrentPlayerTurn].InitialRemoveFromDeck(pregameUnitIds[randomUnitSelectedIndex]);
                 }
                 doTurnChangeCheck = false;
             }

@@ -77,7 +77,7 @@ public partial class WelbevexCharacterController : NetworkBehaviour, IHealthSyst
                {
                     Debug.LogError("Entry is null, character will TPOSE");
                }
-               entryAction = Activator.CreateInstance(entryType) as IEntry;
+               entryAction = Activator.CreateInstance(entryType ?? typeof(Entry_Null)) as IEntry;
                entryAction.Setup(this);
 
                Type encoreType = IEncore.GetEncoreType(EncoreId);
@@ -438,7 +438,7 @@ public partial class WelbevexCharacterController : NetworkBehaviour, IHealthSyst
           HealthEventArgs args = new HealthEventArgs();
           OnHealthChange?.Invoke(this, args);
 
-          if (CurrentHealth <= 0)
+          if (CurrentHealth <= 0 && deathStatus != DeathStatus.Dead)
           {
                MainGameplayController.Instance.DespawnCharacterFromGrid(this.GetGridPosition());
                DeathEventArgs deathArgs = new DeathEventArgs();
@@ -470,11 +470,10 @@ public partial class WelbevexCharacterController : NetworkBehaviour, IHealthSyst
           if (HasStateAuthority == false) { return; }
 
           CurrentHealth += HealAmount;
+          if (CurrentHealth > CurrentMaxHealth) CurrentHealth = CurrentMaxHealth;
 
           HealthEventArgs args = new HealthEventArgs();
           OnHealthChange?.Invoke(this, args);
-
-          if (CurrentHealth > CurrentMaxHealth) CurrentHealth = CurrentMaxHealth;
      }
 
      [SerializeField] private Renderer characterRenderer;

@@ -46,7 +46,7 @@ public class Card_PaparazziAdvanced : ICardAction
 		{
 			var characterPositions = PathfindingController.Instance.FindAllCharactersPrimitive(new GridPosition(positionsList[0]), PAPARAZZI_BUFF_RANGE);
 			positions = characterPositions.Where(gp => 
-				PathfindingController.Instance.GetCharacterReferenceOnGridPositionPrimitive(gp).FactionSystemReference.Faction != playerController.Faction
+				PathfindingController.Instance.GetCharacterReferenceOnGridPositionPrimitive(gp).FactionSystemReference?.Faction != playerController.Faction
 			).ToList();
 		}
 
@@ -94,7 +94,7 @@ public class Card_PaparazziAdvanced : ICardAction
 		}
 
         var checkCharacter = PathfindingController.Instance.GetCharacterReferenceOnGridPositionPrimitive(targetPositions[1]);
-        if (checkCharacter.FactionSystemReference.Faction == playerController.Faction)
+        if (checkCharacter.FactionSystemReference?.Faction == playerController.Faction)
         {
             Debug.Log("Targetting an ally");
 			return false;

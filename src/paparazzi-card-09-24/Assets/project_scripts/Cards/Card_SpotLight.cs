@@ -45,7 +45,7 @@ public class Card_Spotlight : ICardAction
 		foreach (var character in characterPositions)
 		{
 			var characterRef = PathfindingController.Instance.GetCharacterReferenceOnGridPositionPrimitive(character);
-			if (!this.playerController.Faction.Equals(characterRef.FactionSystemReference.Faction))
+			if (!this.playerController.Faction.Equals(characterRef.FactionSystemReference?.Faction))
 			{
 				positions.Add(character);
 			}

@@ -47,7 +47,7 @@ public class Card_NoNoNo : ICardAction
     }
 
     public bool ValidateAction(GridPosition[] targetPositions){
-        if(targetPositions.Length > SelectionCount){
+        if(targetPositions.Length > SelectionCount || targetPositions.Length == 0){
             Debug.LogError($"Target Positions ({targetPositions.Length}) is more than max targets ({SelectionCount}");
             return false;
         }

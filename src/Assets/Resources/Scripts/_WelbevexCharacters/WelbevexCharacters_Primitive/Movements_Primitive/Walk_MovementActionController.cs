@@ -131,7 +131,7 @@ public class Walk_MovementActionController : MonoBehaviour, IMovementAction
             Vector3 direction = directionVector3.normalized;
             while (Vector3.Distance(transform.position, newPosition) > stoppingDistance)
             {
-                character.MoveCharacter(transform.position + direction * moveSpeed * Time.deltaTime);
+                character.MoveCharacter(transform.position + direction * Mathf.Min(moveSpeed * Time.deltaTime, Vector3.Distance(transform.position, newPosition)));
                 yield return null; // Wait for the next frame
             }
             character.MoveCharacter(newPosition);
