@@ -180,12 +180,15 @@ public class CardTests : GameTest
         Assert.Equal(attack - reduction, enemy.AttackDamage);
     }
 
+    // The seats are just past the board's far edges (x = width, y = height), where the target's cell is lit.
     [Fact]
     public void EyeShotLeavesTheTargetOneStaminaForItsNextTurnOnly()
     {
-        StartLocalMatch();
+        StartLocalMatch(new GridPosition(8, 3), new GridPosition(3, 8));
         PlayCard(1, 1, "3,3");
         FusionGameplayPlayerController other = Controller(2);
+        Play($"press Hand{Draw(1, 10009)}");
+        Assert.Contains("Targetable: valid target", UnityPlayer.Show());
         PlayCard(1, 10009, $"{other.CurrentPosition.X},{other.CurrentPosition.Y}");
 
         EndRound(0, () => Assert.Equal(1, other.CurrentStamina));

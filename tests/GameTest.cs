@@ -5,6 +5,7 @@ using Fusion;
 using Realms;
 using Unity.Services.Lobbies;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -39,10 +40,17 @@ public abstract class GameTest : IDisposable
     }
 
     // The menu's Quick Start; remote player 2 joins and is ready. If 2 has the first turn, it plays a unit
-    // at 7,7 and ends it, so the local player 1 is on turn when this returns.
-    protected static void StartLocalMatch()
+    // at 7,7 and ends it, so the local player 1 is on turn when this returns. Seats, if given, take the map's first player cells.
+    protected static void StartLocalMatch(params GridPosition[] seats)
     {
         UnityPlayer.Boot("menu");
+        SceneManager.RegisterScene("gameplay", ServerScenes.Gameplay, () =>
+        {
+            GameplayScene.Build();
+            var cells = UnityPlayer.Live<GridGameplayController>().Single().GetMap().playerPositions;
+            cells.RemoveRange(0, seats.Length);
+            cells.InsertRange(0, seats);
+        });
         Play("wait 0.1", "press QuickStart", "wait 1", "join", "as 2 ready", "wait 1");
         if (MainGameplayController.Instance.CurrentPlayerTurn != 1)
         {

@@ -37,6 +37,20 @@ public class RulesTests : GameTest
         Assert.Equal(new[] { new GridPosition(0, 2), new GridPosition(1, 2), new GridPosition(1, 3) }, reach.OrderBy(p => p.x).ThenBy(p => p.y));
     }
 
+    // A map taller than wide (4 x 6): no two cells share a node, so the reach from 0,3 is its whole diamond and the wall stays at 3,0.
+    [Fact]
+    public void ATallMapKeepsEveryCellApart()
+    {
+        PathfindingController pathfinding = new GameObject("Pathfinding").AddComponent<PathfindingController>();
+        pathfinding.Setup(new MapModel("", "", 4, 6, new List<GridPosition> { new(3, 0) }));
+
+        List<GridPosition> reach = pathfinding.FindPathPrimitive(new GridPosition(0, 3), 2);
+
+        Assert.Equal(new[] { new GridPosition(0, 1), new GridPosition(0, 2), new GridPosition(0, 4), new GridPosition(0, 5), new GridPosition(1, 2), new GridPosition(1, 3), new GridPosition(1, 4), new GridPosition(2, 3) },
+            reach.OrderBy(p => p.x).ThenBy(p => p.y));
+        Assert.Equal(Occupant.Wall, pathfinding.GetOccupantOnGridPrimitive(new GridPosition(3, 0)));
+    }
+
     [Fact]
     public void BuffIdsGiveTheirBuffTypeAndApplier()
     {

@@ -37,7 +37,7 @@ public abstract class GridController : NetworkBehaviour
     {
         if (!HasStateAuthority) return;
         if (wallParent == null) wallParent = new GameObject("wallParent").transform;
-        floorParent = new GameObject("floorParent").transform;
+        if (floorParent == null) floorParent = new GameObject("floorParent").transform;
         DestroyAllWalls();
         DestroyGrid();
 
@@ -60,6 +60,7 @@ public abstract class GridController : NetworkBehaviour
     [Rpc(sources: RpcSources.StateAuthority, targets: RpcTargets.All)]
     protected void RPC_GenerateGrid(int width, int height)
     {
+        if (!HasStateAuthority) DestroyGrid();
         GenerateGrid(width, height);
     }
 

@@ -60,7 +60,7 @@ public class GridGameplayController : GridController
         if (this.HasStateAuthority)
         {
             if (waitForMongo && MongoMapApi.Instance.GetMaps()!=null && listMaps==null)
-                // only perform this once when map list came from response
+                // only perform this once when map list came from response (again after a failed attempt)
                 GenerateFullGridFromLobby();
         }
         
@@ -83,7 +83,8 @@ public class GridGameplayController : GridController
         catch (Exception e)
         {
 
-            Debug.Log("Exception");
+            Debug.LogException(e);
+            listMaps = null;
         }
     }
 
@@ -156,12 +157,12 @@ public class GridGameplayController : GridController
 
     private bool IsOutOfBounds(GridPosition gp)
     {
-        if (gp.x<0 || gp.x>gridWidth)
+        if (gp.x<0 || gp.x>=gridWidth)
         {
             return true;
         }
 
-        if (gp.y<0 || gp.y>gridHeight)
+        if (gp.y<0 || gp.y>=gridHeight)
         {
             return true;
         }

@@ -86,14 +86,14 @@ public partial class PathfindingController : NetworkBehaviour
             {
                 GridPosition gridPosition = new GridPosition(x, z);
                 pathNodeList[x, z] = new GridObject(new PathNode(gridPosition));
-                pathNodeFusionList.Set(x * mapWidth + z, new PathNodeFusion(new GridPositionFusion(x, z), Occupant.None));
+                pathNodeFusionList.Set(x * mapHeight + z, new PathNodeFusion(new GridPositionFusion(x, z), Occupant.None));
             }
         }
 
         foreach (GridPosition pos in MapModel.objectPositions)
         {
             GetNode(pos).SetIsWalkable(false);
-            pathNodeFusionList.Set(pos.x * mapWidth + pos.y, new PathNodeFusion(new GridPositionFusion(pos), Occupant.Wall));
+            pathNodeFusionList.Set(pos.x * mapHeight + pos.y, new PathNodeFusion(new GridPositionFusion(pos), Occupant.Wall));
         }
     }
 
@@ -103,7 +103,7 @@ public partial class PathfindingController : NetworkBehaviour
     /// </summary>
     public List<GridPosition> FindPathPrimitive(GridPosition source, int maxDistance)
     {
-        PathNodeFusion srcPnf = pathNodeFusionList[source.x * mapWidth + source.y];
+        PathNodeFusion srcPnf = pathNodeFusionList[source.x * mapHeight + source.y];
         List<PathNodeFusion> queue = new List<PathNodeFusion>() { srcPnf };
         List<PathNodeFusion> nodesSeen = queue;
         PathNodeFusion[] currentPathNodes;
@@ -139,7 +139,7 @@ public partial class PathfindingController : NetworkBehaviour
     /// </summary>
     public List<GridPosition> FindTeleportPrimitive(GridPosition source, int maxDistance)
     {
-        PathNodeFusion srcPnf = pathNodeFusionList[source.x * mapWidth + source.y];
+        PathNodeFusion srcPnf = pathNodeFusionList[source.x * mapHeight + source.y];
         List<PathNodeFusion> queue = new List<PathNodeFusion>() { srcPnf };
         List<PathNodeFusion> nodesSeen = queue;
         PathNodeFusion[] currentPathNodes;
@@ -178,7 +178,7 @@ public partial class PathfindingController : NetworkBehaviour
     /// </summary>
     public List<GridPosition> FindAllGridPositionAdjacentPrimitive(GridPosition source)
     {
-        PathNodeFusion srcPnf = pathNodeFusionList[source.x * mapWidth + source.y];
+        PathNodeFusion srcPnf = pathNodeFusionList[source.x * mapHeight + source.y];
         return GetAllAdjacentPrimitive(srcPnf).Select(pnf => new GridPosition(pnf.GridPositionFusion)).ToList();
     }
 
@@ -188,7 +188,7 @@ public partial class PathfindingController : NetworkBehaviour
     /// </summary>
     public List<GridPosition> FindAllGridPositionCardinalAdjacentPrimitive(GridPosition source)
     {
-        PathNodeFusion srcPnf = pathNodeFusionList[source.x * mapWidth + source.y];
+        PathNodeFusion srcPnf = pathNodeFusionList[source.x * mapHeight + source.y];
         return GetAllCardinalAdjacentPrimitive(srcPnf).Select(pnf => new GridPosition(pnf.GridPositionFusion)).ToList();
     }
 
@@ -199,9 +199,9 @@ public partial class PathfindingController : NetworkBehaviour
         {
             for (int j = 0; j < mapHeight; j++)
             {
-                if (pathNodeFusionList[i * mapWidth + j].Occupant == Occupant.Character)
+                if (pathNodeFusionList[i * mapHeight + j].Occupant == Occupant.Character)
                 {
-                    newList.Add(new GridPosition(pathNodeFusionList[i * mapWidth + j].GridPositionFusion));
+                    newList.Add(new GridPosition(pathNodeFusionList[i * mapHeight + j].GridPositionFusion));
                 }
             }
         }
@@ -214,7 +214,7 @@ public partial class PathfindingController : NetworkBehaviour
     /// </summary>
     public List<GridPosition> FindAllCharactersPrimitive(GridPosition source, int maxDistance)
     {
-        PathNodeFusion srcPnf = pathNodeFusionList[source.x * mapWidth + source.y];
+        PathNodeFusion srcPnf = pathNodeFusionList[source.x * mapHeight + source.y];
         List<PathNodeFusion> charList = new List<PathNodeFusion>();
         List<PathNodeFusion> queue = new List<PathNodeFusion>() { srcPnf };
         List<PathNodeFusion> nodesSeen = queue;
@@ -260,7 +260,7 @@ public partial class PathfindingController : NetworkBehaviour
     /// </summary>
     public List<GridPosition> FindAllCharactersWithPathingPrimitive(GridPosition source, int maxDistance)
     {
-        PathNodeFusion srcPnf = pathNodeFusionList[source.x * mapWidth + source.y];
+        PathNodeFusion srcPnf = pathNodeFusionList[source.x * mapHeight + source.y];
         List<PathNodeFusion> charList = new List<PathNodeFusion>();
         List<PathNodeFusion> queue = new List<PathNodeFusion>() { srcPnf };
         List<PathNodeFusion> nodesSeen = queue;
@@ -312,7 +312,7 @@ public partial class PathfindingController : NetworkBehaviour
         {
             for (int j = 0; j < mapHeight; j++)
             {
-                var node = pathNodeFusionList[i * mapWidth + j];
+                var node = pathNodeFusionList[i * mapHeight + j];
                 if (node.Occupant == Occupant.None)
                 {
                     unoccupiedCells.Add(new GridPosition(node.GridPositionFusion));
@@ -358,10 +358,10 @@ public partial class PathfindingController : NetworkBehaviour
             };
 
         int[] possiblePosition = {
-            (currPos.GridPositionFusion.X - 1) * mapWidth + currPos.GridPositionFusion.Y,
-            (currPos.GridPositionFusion.X + 1) * mapWidth + currPos.GridPositionFusion.Y,
-            (currPos.GridPositionFusion.X * mapWidth + currPos.GridPositionFusion.Y - 1),
-            (currPos.GridPositionFusion.X * mapWidth + currPos.GridPositionFusion.Y + 1),
+            (currPos.GridPositionFusion.X - 1) * mapHeight + currPos.GridPositionFusion.Y,
+            (currPos.GridPositionFusion.X + 1) * mapHeight + currPos.GridPositionFusion.Y,
+            (currPos.GridPositionFusion.X * mapHeight + currPos.GridPositionFusion.Y - 1),
+            (currPos.GridPositionFusion.X * mapHeight + currPos.GridPositionFusion.Y + 1),
             };
 
         for (int i = 0; i < canGoDirections.Length; i++)
@@ -396,15 +396,15 @@ public partial class PathfindingController : NetworkBehaviour
             };
 
         int[] possiblePosition = {
-            (currPos.GridPositionFusion.X - 1) * mapWidth + currPos.GridPositionFusion.Y,
-            (currPos.GridPositionFusion.X + 1) * mapWidth + currPos.GridPositionFusion.Y,
-            (currPos.GridPositionFusion.X * mapWidth + currPos.GridPositionFusion.Y - 1),
-            (currPos.GridPositionFusion.X * mapWidth + currPos.GridPositionFusion.Y + 1),
+            (currPos.GridPositionFusion.X - 1) * mapHeight + currPos.GridPositionFusion.Y,
+            (currPos.GridPositionFusion.X + 1) * mapHeight + currPos.GridPositionFusion.Y,
+            (currPos.GridPositionFusion.X * mapHeight + currPos.GridPositionFusion.Y - 1),
+            (currPos.GridPositionFusion.X * mapHeight + currPos.GridPositionFusion.Y + 1),
 
-            (currPos.GridPositionFusion.X - 1) * mapWidth + currPos.GridPositionFusion.Y - 1,
-            (currPos.GridPositionFusion.X - 1) * mapWidth + currPos.GridPositionFusion.Y + 1,
-            (currPos.GridPositionFusion.X + 1) * mapWidth + currPos.GridPositionFusion.Y - 1,
-            (currPos.GridPositionFusion.X + 1) * mapWidth + currPos.GridPositionFusion.Y + 1,
+            (currPos.GridPositionFusion.X - 1) * mapHeight + currPos.GridPositionFusion.Y - 1,
+            (currPos.GridPositionFusion.X - 1) * mapHeight + currPos.GridPositionFusion.Y + 1,
+            (currPos.GridPositionFusion.X + 1) * mapHeight + currPos.GridPositionFusion.Y - 1,
+            (currPos.GridPositionFusion.X + 1) * mapHeight + currPos.GridPositionFusion.Y + 1,
             };
 
         for (int i = 0; i < canGoDirections.Length; i++)
@@ -493,7 +493,7 @@ public partial class PathfindingController : NetworkBehaviour
     {
         if (IsWithinMapBounds(gridPosition))
         {
-            PathNodeFusion pnf = pathNodeFusionList.Get(gridPosition.x * mapWidth + gridPosition.y);
+            PathNodeFusion pnf = pathNodeFusionList.Get(gridPosition.x * mapHeight + gridPosition.y);
             return pnf.Occupant;
         }
         else
@@ -517,12 +517,12 @@ public partial class PathfindingController : NetworkBehaviour
             Debug.LogError($"Attempting to get Character on a grid position out of map bounds ({gridPosition.x},{gridPosition.y})");
             throw new System.InvalidOperationException();
         }
-        if (pathNodeFusionList.Get(gridPosition.x * mapWidth + gridPosition.y).Occupant != Occupant.Character)
+        if (pathNodeFusionList.Get(gridPosition.x * mapHeight + gridPosition.y).Occupant != Occupant.Character)
         {
             Debug.LogError($"Trying to get Character on a GridPosition, but there is no character on that grid position ({gridPosition.x},{gridPosition.y})");
             throw new System.InvalidOperationException();
         }
-        NetworkId nid = pathNodeFusionList.Get(gridPosition.x * mapWidth + gridPosition.y).OccupantObjectReference;
+        NetworkId nid = pathNodeFusionList.Get(gridPosition.x * mapHeight + gridPosition.y).OccupantObjectReference;
         if (!CharacterMap.ContainsKey(nid))
         {
             var nob = Runner.FindObject(nid);
@@ -590,12 +590,12 @@ public partial class PathfindingController : NetworkBehaviour
             Debug.LogError($"Attempting to get Character on a grid position out of map bounds ({gridPosition.x},{gridPosition.y})");
             throw new System.InvalidOperationException();
         }
-        if (pathNodeFusionList.Get(gridPosition.x * mapWidth + gridPosition.y).Occupant != Occupant.Wall)
+        if (pathNodeFusionList.Get(gridPosition.x * mapHeight + gridPosition.y).Occupant != Occupant.Wall)
         {
             Debug.LogError($"Trying to get Character on a GridPosition, but there is no character on that grid position ({gridPosition.x},{gridPosition.y})");
             throw new System.InvalidOperationException();
         }
-        NetworkId nid = pathNodeFusionList.Get(gridPosition.x * mapWidth + gridPosition.y).OccupantObjectReference;
+        NetworkId nid = pathNodeFusionList.Get(gridPosition.x * mapHeight + gridPosition.y).OccupantObjectReference;
         if (!WallMap.ContainsKey(nid))
         {
             WallMap[nid] = new WallReferences();
@@ -630,7 +630,7 @@ public partial class PathfindingController : NetworkBehaviour
             return;
         }
         GetNode(pos).SetIsWalkable(false);
-        pathNodeFusionList.Set(pos.x * mapWidth + pos.y, new PathNodeFusion(new GridPositionFusion(pos), Occupant.Character, characterNO));
+        pathNodeFusionList.Set(pos.x * mapHeight + pos.y, new PathNodeFusion(new GridPositionFusion(pos), Occupant.Character, characterNO));
         
         ICharacter character = GetCharacterReferenceOnGridPositionPrimitive(pos).CharacterReference;
         OnCharacterMoveResolve?.Invoke(this, new PathfindingCharacterMoveEventArgs(character, pos));
@@ -644,7 +644,7 @@ public partial class PathfindingController : NetworkBehaviour
             return;
         }
         GetNode(pos).SetIsWalkable(true);
-        pathNodeFusionList.Set(pos.x * mapWidth + pos.y, new PathNodeFusion(new GridPositionFusion(pos), Occupant.None));
+        pathNodeFusionList.Set(pos.x * mapHeight + pos.y, new PathNodeFusion(new GridPositionFusion(pos), Occupant.None));
     }
 
     public void CharacterMoveOnGrid(GridPosition s, GridPosition d)
@@ -654,7 +654,7 @@ public partial class PathfindingController : NetworkBehaviour
             Debug.LogError("NonState authority trying to dictate the occupancy of grid");
             return;
         }
-        NetworkId noid = pathNodeFusionList[s.x * mapWidth + s.y].OccupantObjectReference;
+        NetworkId noid = pathNodeFusionList[s.x * mapHeight + s.y].OccupantObjectReference;
         CharacterDespawnOnGrid(s);
         CharacterSpawnOnGrid(d, noid);
     }
@@ -666,8 +666,8 @@ public partial class PathfindingController : NetworkBehaviour
             Debug.LogError("NonState authority trying to dictate the occupancy of grid");
             return;
         }
-        NetworkId sourceNoid = pathNodeFusionList[s.x * mapWidth + s.y].OccupantObjectReference;
-        NetworkId destinationNoid = pathNodeFusionList[d.x * mapWidth + d.y].OccupantObjectReference;
+        NetworkId sourceNoid = pathNodeFusionList[s.x * mapHeight + s.y].OccupantObjectReference;
+        NetworkId destinationNoid = pathNodeFusionList[d.x * mapHeight + d.y].OccupantObjectReference;
         CharacterDespawnOnGrid(s);
         CharacterDespawnOnGrid(d);
         CharacterSpawnOnGrid(s, destinationNoid);
@@ -683,7 +683,7 @@ public partial class PathfindingController : NetworkBehaviour
             return;
         }
         GetNode(pos).SetIsWalkable(false);
-        pathNodeFusionList.Set(pos.x * mapWidth + pos.y, new PathNodeFusion(new GridPositionFusion(pos), Occupant.Wall, noid));
+        pathNodeFusionList.Set(pos.x * mapHeight + pos.y, new PathNodeFusion(new GridPositionFusion(pos), Occupant.Wall, noid));
     }
 
     public void PlayerSpawnOnGrid(GridPosition pos, NetworkId noid)
@@ -838,7 +838,7 @@ public partial class PathfindingController : NetworkBehaviour
     /// </summary>
     public bool IsOccupiedPrimitive(GridPosition gridPosition)
     {
-        return pathNodeFusionList[gridPosition.x * mapWidth + gridPosition.y].Occupant != Occupant.None;
+        return pathNodeFusionList[gridPosition.x * mapHeight + gridPosition.y].Occupant != Occupant.None;
     }
 
     /// <summary>
