@@ -165,6 +165,7 @@ public class CardTests : GameTest
     }
 
     // Expert Paparazzi's enemy target is optional (MandatorySelectionCount 1 of 2), yet a click on it is taken.
+    // Once the free cell is picked, the enemy beside it is lit as the second target.
     [Theory]
     [InlineData(13, 1)]
     [InlineData(15, 3)]
@@ -176,7 +177,9 @@ public class CardTests : GameTest
         WelbevexCharacterController enemy = Unit(7, 7);
         int attack = enemy.AttackDamage;
 
-        PlayCard(1, cardId, "6,7", "7,7");
+        PlayCard(1, cardId, "6,7");
+        Assert.StartsWith("ally", Look(7, 7));
+        PlayCard(1, cardId, "7,7");
         Assert.Equal(attack - reduction, enemy.AttackDamage);
     }
 

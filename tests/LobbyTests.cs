@@ -152,6 +152,18 @@ public class LobbyTests : GameTest
         Assert.Equal("gameplay", Scene);
     }
 
+    // With no idle server Start fails; each retry starts a fresh runner, not the failed one with one more scene manager.
+    [Fact]
+    public void AFailedStartIsRetriedOnAFreshRunner()
+    {
+        HostLobby();
+        NetworkRunner.ResetSessions();
+        Play("press Start", "wait 0.2", "press Start", "wait 0.2");
+
+        NetworkRunner client = UnityPlayer.Live<NetworkRunner>().Single(r => r.ProvideInput);
+        Assert.InRange(client.GetComponentsInChildren<NetworkSceneManagerDefault>().Length, 0, 1);
+    }
+
     [Fact]
     public void QuickStartHostsALobbyOnTheIdleServer()
     {

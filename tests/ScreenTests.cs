@@ -74,6 +74,18 @@ public class ScreenTests : GameTest
         Assert.DoesNotContain("1,0", Line("highlighted"));
     }
 
+    // The first-turn unit pick (sent by the server when turn zero is on) lights the offered one-stamina units at full stamina.
+    [Fact]
+    public void TheInitialUnitPickLightsTheOfferedUnits()
+    {
+        StartLocalMatch();
+        Controller(1).RPC_PregameUnitSpawn(new[] { 1, 4 });
+        Play("wait 0.1");
+
+        Assert.Equal("Pick0Name: B. Martial", Line("Pick0Name"));
+        Assert.Contains("Pick0Greenlight, Pick1Greenlight", Line("greenlit"));
+    }
+
     [Fact]
     public void TheLocalTurnEndsByItselfWhenTheTimerRunsOut()
     {

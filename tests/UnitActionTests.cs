@@ -110,6 +110,13 @@ public class UnitActionTests : GameTest
         Play("key Alpha9", "click 1 1", "click 1 3", "wait 1");
         Assert.Equal(3, target.CurrentHealth);
         Assert.Equal(0, Controller(1).CurrentStamina);
+
+        // A fast flight (a long way in a short time) lands on its target too, once the last hit's particles are over.
+        Projectile projectile = UnityPlayer.Live<Projectile>().Single();
+        Play("wait 2");
+        projectile.Launch(new GridPosition(1, 1).GetWorldPosition(), new GridPosition(7, 1).GetWorldPosition(), 0.1f);
+        Play("wait 0.5");
+        Assert.Equal(new GridPosition(7, 1).GetWorldPosition(), projectile.transform.position);
     }
 
     [Fact]

@@ -74,6 +74,8 @@ public class FusionClientController : MonoBehaviour, INetworkRunnerCallbacks
         else
         {
             Debug.LogWarning($"Did not Start Client successfully, no active dedicated servers available or have suitable properties. Error Code: {result.ShutdownReason}");
+            KillActiveRunner();
+            InstantiateRunner("Client");
             waitingForSessionJoin = false;
         }
     }
@@ -94,6 +96,8 @@ public class FusionClientController : MonoBehaviour, INetworkRunnerCallbacks
         else
         {
             Debug.LogWarning($"Did not Start Client successfully, session may not exist. Error Code: {result.ShutdownReason}");
+            KillActiveRunner();
+            InstantiateRunner("Client");
             waitingForSessionJoin = false;
         }
     }

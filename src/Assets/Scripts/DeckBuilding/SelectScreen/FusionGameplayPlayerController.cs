@@ -907,7 +907,7 @@ public class FusionGameplayPlayerController : NetworkBehaviour, IFactionSystem, 
                     foreach (var action in cardValidStarts)
                     {
                         //calls the deep validate algorithm (backwards recursion) to see if the selection can be completed
-                        if (PrimitiveDeepValidateAction(selectedAction, new GridPositionFusion[] { new GridPositionFusion(action) }))
+                        if (PrimitiveDeepValidateAction(selectedAction, playerSelection.GetCurrentSelectedGridPositions().Append(new GridPositionFusion(action)).ToArray()))
                         {
                             cardAcceptedStarts.Add(action);
                         }
@@ -966,7 +966,7 @@ public class FusionGameplayPlayerController : NetworkBehaviour, IFactionSystem, 
                     foreach (var action in validStarts)
                     {
                         //Double Deep check (ie, if its selected (target) along with currently selected, will it have a full third (its not gonna work)
-                        if (PrimitiveDeepValidateAction(selectedAction, new GridPositionFusion[] { new GridPositionFusion(action) }))
+                        if (PrimitiveDeepValidateAction(selectedAction, playerSelection.GetCurrentSelectedGridPositions().Append(new GridPositionFusion(action)).ToArray()))
                         {
                             acceptedStarts.Add(action);
                         }
@@ -1087,7 +1087,7 @@ public class FusionGameplayPlayerController : NetworkBehaviour, IFactionSystem, 
                     continue;
                 }
 
-                if(CurrentStamina > 1)
+                if(initialUnitCardActions[i].StaminaCost > 1)
                 {
                     Debug.LogError("Card costs more than 1 stamina on initial unit selection, major error");
                     continue;

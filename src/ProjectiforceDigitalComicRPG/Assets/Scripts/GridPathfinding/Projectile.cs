@@ -54,7 +54,7 @@ public partial class Projectile : NetworkBehaviour
                 Vector3 displacement = (targetPos - transform.position);
                 Quaternion rotation = Quaternion.LookRotation(displacement);
                 Vector3 direction = displacement.normalized;
-                transform.position += (direction * projectileSpeed * Time.deltaTime);
+                transform.position += (direction * Mathf.Min(projectileSpeed * Time.deltaTime, Vector3.Distance(transform.position, targetPos)));
                 transform.rotation = rotation;
             } else
             {
