@@ -69,6 +69,7 @@ public static class MakerScenes
     private static void GridMaker()
     {
         GameObject camera = MainCamera<CameraController>();
+        Root("EventSystem").AddComponent<EventSystem>().gameObject.SetActive(true);
         GridMakerController maker = Grid<GridMakerController>(new MapModel("", "", 4, 4, new List<GridPosition>()), out _);
 
         GameObject canvas = Root("Canvas");

@@ -22,15 +22,19 @@ public class TestingStagingController : MonoBehaviour, INetworkRunnerCallbacks
         StartSession();
     }
     
-    private void StartSession()
+    private async void StartSession()
     {
-        _instanceRunner.StartGame(new StartGameArgs()
+        StartGameResult result = await _instanceRunner.StartGame(new StartGameArgs()
         {
             SessionName = "dummy session",
             GameMode = GameMode.Host,
             SceneManager = _instanceRunner.gameObject.AddComponent<NetworkSceneManagerDefault>(),
             Scene = 9
         });
+        if (!result.Ok)
+        {
+            Debug.LogError($"Did not start the testing session. Error Code: {result.ShutdownReason}");
+        }
     }
 
     #region INetworkRunnerCallbacks

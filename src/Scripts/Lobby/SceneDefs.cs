@@ -14,8 +14,8 @@ public enum SceneDefs : byte
 public enum LobbyScenes : byte
 {
   DECK_SELECT = 100,
-  MENU = 100,
-  ROOM = 100,
-  JOIN_ROOM = 100,
-  SETTINGS = 100
+  MENU = 101,
+  ROOM = 102,
+  JOIN_ROOM = 103,
+  SETTINGS = 104
 }

@@ -57,6 +57,7 @@ public class PlayerCardInterfaceController : MonoBehaviour
             AttachedPlayerGridCell = pGridCell as GridCellPlayer;
         }
 
+        button.onClick.RemoveListener(ButtonClick);
         button.onClick.AddListener(ButtonClick);
     }
 

@@ -69,6 +69,14 @@ public class GameplayCanvasController : SimulationBehaviour
         }
     }
 
+    private void OnDestroy()
+    {
+        if (PathfindingController.Instance != null)
+        {
+            PathfindingController.Instance.OnPlayerNodeListChangeEvent -= OnPlayerNodeListChange_UpdateUI;
+        }
+    }
+
     private void Update()
     {
         if (!playerCardsInitialized)
