@@ -165,6 +165,7 @@ public class CardTests : GameTest
     }
 
     // Expert Paparazzi's enemy target is optional (MandatorySelectionCount 1 of 2), yet a click on it is taken.
+    // Once the free cell is picked, the enemy beside it is lit as the second target.
     [Theory]
     [InlineData(13, 1)]
     [InlineData(15, 3)]
@@ -176,16 +177,21 @@ public class CardTests : GameTest
         WelbevexCharacterController enemy = Unit(7, 7);
         int attack = enemy.AttackDamage;
 
-        PlayCard(1, cardId, "6,7", "7,7");
+        PlayCard(1, cardId, "6,7");
+        Assert.StartsWith("ally", Look(7, 7));
+        PlayCard(1, cardId, "7,7");
         Assert.Equal(attack - reduction, enemy.AttackDamage);
     }
 
+    // The seats are just past the board's far edges (x = width, y = height), where the target's cell is lit.
     [Fact]
     public void EyeShotLeavesTheTargetOneStaminaForItsNextTurnOnly()
     {
-        StartLocalMatch();
+        StartLocalMatch(new GridPosition(8, 3), new GridPosition(3, 8));
         PlayCard(1, 1, "3,3");
         FusionGameplayPlayerController other = Controller(2);
+        Play($"press Hand{Draw(1, 10009)}");
+        Assert.Contains("Targetable: valid target", UnityPlayer.Show());
         PlayCard(1, 10009, $"{other.CurrentPosition.X},{other.CurrentPosition.Y}");
 
         EndRound(0, () => Assert.Equal(1, other.CurrentStamina));
