@@ -935,7 +935,7 @@ public class FusionGameplayPlayerController : NetworkBehaviour, IFactionSystem, 
                     {
                         if (PathfindingController.Instance.GetOccupantOnGridPrimitive(position) == Occupant.Character)
                         {
-                            if (PathfindingController.Instance.GetCharacterReferenceOnGridPositionPrimitive(position).FactionSystemReference.Faction == Faction)
+                            if (PathfindingController.Instance.GetCharacterReferenceOnGridPositionPrimitive(position).FactionSystemReference?.Faction == Faction)
                             {
                                 allyUnitPositions.Add(position);
                                 continue;
