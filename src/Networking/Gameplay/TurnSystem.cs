@@ -13,10 +13,7 @@ internal class TurnSystem
     {
         activePlayers = players.Where(p => p.Value.PlayerRole == Role.Player).ToArray().Select(play =>
         {
-#pragma warning disable IDE0004 // Remove Unnecessary Cast
-            KeyValuePair<PlayerRef, PlayerInfo> kvp = (KeyValuePair<PlayerRef, PlayerInfo>)play;
-#pragma warning restore IDE0004 // Remove Unnecessary Cast
-            return kvp.Key;
+            return play.Key;
         }).ToList();
 
         ListExtension.Shuffle(activePlayers);
