@@ -247,7 +247,7 @@ public partial class WelbevexCharacterController : NetworkBehaviour, IHealthSyst
           //in theory, knowledge of states will happen first on host, but then it checks in other buffs can be done
           //check for avaiable networkBuff index
 
-          var currentBuffArray = ((IBuffSystem)this).Buffs.ToArray();
+          var currentBuffArray = Buffs.ToArray();
 
           int availableBuffIndex = -1;
           for (int i = 0; i < currentBuffArray.Length; i++)
@@ -265,11 +265,11 @@ public partial class WelbevexCharacterController : NetworkBehaviour, IHealthSyst
           }
 
           Debug.Log($"Applying server-synched-buff on index: {availableBuffIndex} with buff id {buffId}");
-          ((IBuffSystem)this).Buffs.Set(availableBuffIndex, new NetworkedBuff(buffId));
+          Buffs.Set(availableBuffIndex, new NetworkedBuff(buffId));
 
           Debug.Log($"Applying server-buff on buff index: {availableBuffIndex}");
           Buff buff = Buff.InstantiateBuff(this, buffId, availableBuffIndex);
-          ((IBuffSystem)this).ServerBuffList.Add(buff);
+          ServerBuffList.Add(buff);
 
           OnBuffListChanged?.Invoke(this, EventArgs.Empty);
           //INITIAL BUFFS ONLY WORK WITH NETWORKED LIST, OTHERWISE IT ONLY WORKS AFTER A SECOND TIME. BUT BUFF EXISTS ON SERVER LIST BEFOREHAND
@@ -278,23 +278,23 @@ public partial class WelbevexCharacterController : NetworkBehaviour, IHealthSyst
      }
      public void RemoveBuff(int index)
      {
-          if (((IBuffSystem)this).Buffs.Get(index).BuffId == 0)
+          if (Buffs.Get(index).BuffId == 0)
           {
                UnityEngine.Debug.LogError("Attempting to remove buff, but synchronized buff is already id=0 (blank). Something wrong here");
                return;
           }
 
           //remove from own
-          ((IBuffSystem)this).Buffs.Set(index, new NetworkedBuff(0));
+          Buffs.Set(index, new NetworkedBuff(0));
 
           //remove from server
 
-          var matchingBuffs = ((IBuffSystem)this).ServerBuffList.Where((Buff b) => b.BuffIndex == index).ToArray();
+          var matchingBuffs = ServerBuffList.Where((Buff b) => b.BuffIndex == index).ToArray();
           if (matchingBuffs.Length == 1) { }
           else if (matchingBuffs.Length > 1) { UnityEngine.Debug.LogError("More than 1 buff with that index, not sure which to remove, ERROR"); return; }
           else if (matchingBuffs.Length < 1) { UnityEngine.Debug.LogError("No buff with that index found in server-side buff list, ERROR"); return; }
 
-          ((IBuffSystem)this).ServerBuffList.Remove(matchingBuffs[0]);
+          ServerBuffList.Remove(matchingBuffs[0]);
           OnBuffListChanged?.Invoke(this, EventArgs.Empty);
      }
 
@@ -355,7 +355,7 @@ public partial class WelbevexCharacterController : NetworkBehaviour, IHealthSyst
           bool SpecialCounterBuffer = false;
 
 
-          foreach (var buff in ((IBuffSystem)this).ServerBuffList)
+          foreach (var buff in ServerBuffList)
           {
                switch (buff)
                {
@@ -462,7 +462,7 @@ public partial class WelbevexCharacterController : NetworkBehaviour, IHealthSyst
 
      public float GetHealthNormalized()
      {
-          return (float)CurrentHealth / ((IHealthSystem)this).CurrentMaxHealth;
+          return (float)CurrentHealth / CurrentMaxHealth;
      }
 
      public void Heal(int HealAmount)

@@ -28,11 +28,11 @@ public class Basic_AttackActionController : MonoBehaviour, IAttackAction
     //Melee reach: characters reached by walking through free cells within the attack range
     List<GridPosition> IAction.GetValidPositionsPrimitive(GridPositionFusion[] positionsSoFar)
     {
-        int attackerFaction = ((IFactionSystem)character).Faction;
+        int attackerFaction = character.Faction;
         GridPosition startGridPosition = character.GetGridPosition();
 
         List<GridPosition> positionList = new List<GridPosition>();
-        List<GridPosition> targetPositions = PathfindingController.Instance.FindAllCharactersWithPathingPrimitive(startGridPosition, ((ICharacter)character).AttackRange);
+        List<GridPosition> targetPositions = PathfindingController.Instance.FindAllCharactersWithPathingPrimitive(startGridPosition, character.AttackRange);
         foreach (GridPosition position in targetPositions)
         {
             PathfindingController.UnitReferences onGrid = PathfindingController.Instance.GetCharacterReferenceOnGridPositionPrimitive(position);
@@ -52,15 +52,15 @@ public class Basic_AttackActionController : MonoBehaviour, IAttackAction
 
     bool IAction.ValidateAction(GridPosition[] targetPositions)
     {
-        if (targetPositions.Length > ((IAction)this).SelectionCount || targetPositions.Length == 0)
+        if (targetPositions.Length > SelectionCount || targetPositions.Length == 0)
         {
-            Debug.LogError($"Target Positions ({targetPositions.Length}) is length 0 or more than max targets ({((IAction)this).SelectionCount}");
+            Debug.LogError($"Target Positions ({targetPositions.Length}) is length 0 or more than max targets ({SelectionCount}");
             return false;
         }
 
         GridPosition startGridPosition = character.GetGridPosition();
 
-        if (!PathfindingController.Instance.FindAllCharactersWithPathingPrimitive(startGridPosition, ((ICharacter)character).AttackRange).Contains(targetPositions[0]))
+        if (!PathfindingController.Instance.FindAllCharactersWithPathingPrimitive(startGridPosition, character.AttackRange).Contains(targetPositions[0]))
         {
             Debug.LogError("No character within melee reach on targetted position");
             return false;
@@ -68,7 +68,7 @@ public class Basic_AttackActionController : MonoBehaviour, IAttackAction
 
         //Check if the Welbevex is an enemy
         PathfindingController.UnitReferences characterOnGridRef = PathfindingController.Instance.GetCharacterReferenceOnGridPositionPrimitive(targetPositions[0]);
-        if (characterOnGridRef.FactionSystemReference.Faction == ((IFactionSystem)character).Faction)
+        if (characterOnGridRef.FactionSystemReference.Faction == character.Faction)
         {
             Debug.LogError("Attempting to attack a friendly unit");
             return false;
@@ -96,7 +96,7 @@ public class Basic_AttackActionController : MonoBehaviour, IAttackAction
         AttackEventArgs attackEventArgs = new AttackEventArgs(attacker, targetWelbevex, attacker.AttackDamage);
 
         OnAttackActionSecretTrigger?.Invoke(this, attackEventArgs);
-        if (((IStatusEffectSystem)character).AttackCountered)
+        if (character.AttackCountered)
         {
             OnAttackActionCountered?.Invoke(this, attackEventArgs);
             return;

@@ -28,11 +28,11 @@ public class Throw_AttackActionController : MonoBehaviour, IAttackAction
 
     List<GridPosition> IAction.GetValidPositionsPrimitive(GridPositionFusion[] positionsSoFar)
     {
-        int attackerFaction = ((IFactionSystem)character).Faction;
+        int attackerFaction = character.Faction;
         GridPosition startGridPosition = character.GetGridPosition();
 
         List<GridPosition> positionList = new List<GridPosition>();
-        List<GridPosition> targetPositions = PathfindingController.Instance.FindAllCharactersPrimitive(startGridPosition, ((ICharacter)character).AttackRange);
+        List<GridPosition> targetPositions = PathfindingController.Instance.FindAllCharactersPrimitive(startGridPosition, character.AttackRange);
         foreach (GridPosition position in targetPositions)
         {
             PathfindingController.UnitReferences onGrid = PathfindingController.Instance.GetCharacterReferenceOnGridPositionPrimitive(position);
@@ -53,16 +53,16 @@ public class Throw_AttackActionController : MonoBehaviour, IAttackAction
 
     bool IAction.ValidateAction(GridPosition[] targetPositions)
     {
-        if (targetPositions.Length > ((IAction)this).SelectionCount || targetPositions.Length == 0)
+        if (targetPositions.Length > SelectionCount || targetPositions.Length == 0)
         {
-            Debug.LogError($"Target Positions ({targetPositions.Length}) is length 0 or more than max targets ({((IAction)this).SelectionCount}");
+            Debug.LogError($"Target Positions ({targetPositions.Length}) is length 0 or more than max targets ({SelectionCount}");
             return false;
         }
 
 
         GridPosition startGridPosition = character.GetGridPosition();
 
-        if (!PathfindingController.Instance.IsWithinRange(startGridPosition, targetPositions[0], ((ICharacter)character).AttackRange))
+        if (!PathfindingController.Instance.IsWithinRange(startGridPosition, targetPositions[0], character.AttackRange))
         {
             return false;
         }
@@ -76,7 +76,7 @@ public class Throw_AttackActionController : MonoBehaviour, IAttackAction
 
         //Check if the Welbevex is an enemy
         PathfindingController.UnitReferences characterOnGridRef = PathfindingController.Instance.GetCharacterReferenceOnGridPositionPrimitive(targetPositions[0]);
-        if (characterOnGridRef.FactionSystemReference.Faction == ((IFactionSystem)character).Faction)
+        if (characterOnGridRef.FactionSystemReference.Faction == character.Faction)
         {
             Debug.LogError("Attempting to attack a friendly unit");
             return false;
@@ -105,7 +105,7 @@ public class Throw_AttackActionController : MonoBehaviour, IAttackAction
         attackEventArgs.Target = targetWelbevex;
 
         OnAttackActionSecretTrigger?.Invoke(this, attackEventArgs);
-        if (((IStatusEffectSystem)character).AttackCountered)
+        if (character.AttackCountered)
         {
             OnAttackActionCountered?.Invoke(this, attackEventArgs);
             return;
@@ -115,7 +115,7 @@ public class Throw_AttackActionController : MonoBehaviour, IAttackAction
 
         MainGameplayController.Instance.EnqueueSequentialAnimation(Attack(targetPositions,targetWelbevex));
 
-        targetWelbevex.Damage(((ICharacter)character).AttackDamage);
+        targetWelbevex.Damage(character.AttackDamage);
 
         OnAttackActionEnd?.Invoke(this, attackEventArgs);
     }

@@ -26,14 +26,14 @@ public class Teleport_MovementActionController : MonoBehaviour, IMovementAction
     {
         GridPosition startGridPosition = character.GetGridPosition();
 
-        return PathfindingController.Instance.FindTeleportPrimitive(startGridPosition, ((ICharacter)character).MovementRange);
+        return PathfindingController.Instance.FindTeleportPrimitive(startGridPosition, character.MovementRange);
     }
 
     public bool ValidateAction(GridPosition[] targetPositions)
     {
-        if (targetPositions.Length > ((IAction)this).SelectionCount || targetPositions.Length == 0)
+        if (targetPositions.Length > SelectionCount || targetPositions.Length == 0)
         {
-            Debug.LogError($"Target Positions ({targetPositions.Length}) is length 0 or more than max targets ({((IAction)this).SelectionCount}");
+            Debug.LogError($"Target Positions ({targetPositions.Length}) is length 0 or more than max targets ({SelectionCount}");
             return false;
         }
 
@@ -51,7 +51,7 @@ public class Teleport_MovementActionController : MonoBehaviour, IMovementAction
             return false;
         }
         //Ensure Welbevex is moving within the correct move range
-        else if (!PathfindingController.Instance.IsWithinRange(startGridPosition, targetPositions[0], ((ICharacter)character).MovementRange))
+        else if (!PathfindingController.Instance.IsWithinRange(startGridPosition, targetPositions[0], character.MovementRange))
         {
             Debug.LogError("Not in range");
             return false;
@@ -74,7 +74,7 @@ public class Teleport_MovementActionController : MonoBehaviour, IMovementAction
 
         OnMovementActionSecretTrigger?.Invoke(this, movementEventArgs_);
 
-        if (((IStatusEffectSystem)character).MovementCountered)
+        if (character.MovementCountered)
         {
             OnMovementActionCountered?.Invoke(this, movementEventArgs_);
             return;

@@ -30,14 +30,14 @@ public class Walk_MovementActionController : MonoBehaviour, IMovementAction
     {
         GridPosition startGridPosition = character.GetGridPosition();
 
-        return PathfindingController.Instance.FindPathPrimitive(startGridPosition, ((ICharacter)character).MovementRange);
+        return PathfindingController.Instance.FindPathPrimitive(startGridPosition, character.MovementRange);
     }
 
     bool IAction.ValidateAction(GridPosition[] targetPositions)
     {
-        if (targetPositions.Length > ((IAction)this).SelectionCount || targetPositions.Length == 0)
+        if (targetPositions.Length > SelectionCount || targetPositions.Length == 0)
         {
-            Debug.LogError($"Target Positions ({targetPositions.Length}) is length 0 or more than max targets ({((IAction)this).SelectionCount}");
+            Debug.LogError($"Target Positions ({targetPositions.Length}) is length 0 or more than max targets ({SelectionCount}");
             return false;
         }
 
@@ -55,7 +55,7 @@ public class Walk_MovementActionController : MonoBehaviour, IMovementAction
             return false;
         }
         //Ensure Welbevex is moving within the correct move range
-        else if (!PathfindingController.Instance.IsWithinRange(startGridPosition, targetPositions[0], ((ICharacter)character).MovementRange))
+        else if (!PathfindingController.Instance.IsWithinRange(startGridPosition, targetPositions[0], character.MovementRange))
         {
             Debug.LogError("Not in range");
             return false;
@@ -78,7 +78,7 @@ public class Walk_MovementActionController : MonoBehaviour, IMovementAction
 
             int pathfindingDistanceMultiplier = 10;
 
-            if (pathGridDistance > (((ICharacter)character).MovementRange + 1) * pathfindingDistanceMultiplier)
+            if (pathGridDistance > (character.MovementRange + 1) * pathfindingDistanceMultiplier)
             {
                 //Cant travel further than Welbevex's movement range
                 Debug.LogError("Pathfinding length shenanigans");
@@ -96,7 +96,7 @@ public class Walk_MovementActionController : MonoBehaviour, IMovementAction
 
         OnMovementActionSecretTrigger?.Invoke(this, movementEventArgs_);
 
-        if (((IStatusEffectSystem)character).MovementCountered)
+        if (character.MovementCountered)
         {
             OnMovementActionCountered?.Invoke(this, movementEventArgs_);
             return;

@@ -33,9 +33,9 @@ public class DancerSpin_SpecialAttackController : MonoBehaviour, ISpecialAction
 
     bool IAction.ValidateAction(GridPosition[] targetPositions)
     {
-        if (targetPositions.Length > ((IAction)this).SelectionCount)
+        if (targetPositions.Length > SelectionCount)
         {
-            Debug.LogError($"Target Positions ({targetPositions.Length}) is more than max targets ({((IAction)this).SelectionCount}");
+            Debug.LogError($"Target Positions ({targetPositions.Length}) is more than max targets ({SelectionCount}");
             return false;
         }
         return true;
@@ -46,7 +46,7 @@ public class DancerSpin_SpecialAttackController : MonoBehaviour, ISpecialAction
         SpecialEventArgs specialEventArgs = new SpecialEventArgs();
 
         OnSpecialActionSecretTrigger?.Invoke(this, specialEventArgs);
-        if (((IStatusEffectSystem)character).SpecialCountered)
+        if (character.SpecialCountered)
         {
             OnSpecialActionCountered?.Invoke(this, specialEventArgs);
             return;
@@ -55,7 +55,7 @@ public class DancerSpin_SpecialAttackController : MonoBehaviour, ISpecialAction
         OnSpecialActionInvoked?.Invoke(this, specialEventArgs);
 
         //Every enemy character on the eight cells around the dancer
-        int dancerFaction = ((IFactionSystem)character).Faction;
+        int dancerFaction = character.Faction;
         List<WelbevexCharacterController> targets = new List<WelbevexCharacterController>();
         foreach (GridPosition position in PathfindingController.Instance.FindAllGridPositionAdjacentPrimitive(character.GetGridPosition()))
         {
@@ -75,7 +75,7 @@ public class DancerSpin_SpecialAttackController : MonoBehaviour, ISpecialAction
 
         foreach (WelbevexCharacterController target in targets)
         {
-            target.Damage(((ICharacter)character).AttackDamage);
+            target.Damage(character.AttackDamage);
         }
 
         OnSpecialActionEnd?.Invoke(this, specialEventArgs);

@@ -34,9 +34,9 @@ public class MagicianSwap_SpecialActionController : MonoBehaviour, ISpecialActio
 
     bool IAction.ValidateAction(GridPosition[] targetPositions)
     {
-        if (targetPositions.Length > ((IAction)this).SelectionCount || targetPositions.Length == 0)
+        if (targetPositions.Length > SelectionCount || targetPositions.Length == 0)
         {
-            Debug.LogError($"Target Positions ({targetPositions.Length}) is length 0 or more than max targets ({((IAction)this).SelectionCount}");
+            Debug.LogError($"Target Positions ({targetPositions.Length}) is length 0 or more than max targets ({SelectionCount}");
             return false;
         }
 
@@ -66,7 +66,7 @@ public class MagicianSwap_SpecialActionController : MonoBehaviour, ISpecialActio
         SpecialEventArgs specialEventArgs = new SpecialEventArgs();
 
         OnSpecialActionSecretTrigger?.Invoke(this, specialEventArgs);
-        if (((IStatusEffectSystem)character).SpecialCountered)
+        if (character.SpecialCountered)
         {
             OnSpecialActionCountered?.Invoke(this, specialEventArgs);
             return;
