@@ -792,9 +792,8 @@ public class MainGameplayController : NetworkBehaviour, ITurnSystem
             return null;
         }
 
-        var cc = Runner.Spawn(characterPrefab, new Vector3(gp.x * 2, 1, gp.y * 2), Quaternion.identity, pref,
+        return Runner.Spawn(characterPrefab, new Vector3(gp.x * 2, 1, gp.y * 2), Quaternion.identity, pref,
             (runner, NO) => CharacterControllerInitialize_BeforeSpawn(runner, NO, gp, pref, characterId));
-        return cc;
     }
 
     private void CharacterControllerInitialize_BeforeSpawn(NetworkRunner runner, NetworkObject obj, GridPosition gp, PlayerRef pref, int charId)
@@ -915,8 +914,7 @@ public class MainGameplayController : NetworkBehaviour, ITurnSystem
         }
 
         var prefab = Projectile.GetProjectileGameObject(projectileId);
-        var no = Runner.Spawn(prefab, new Vector3(-100, -100, -100), Quaternion.identity);
-        return no;
+        return Runner.Spawn(prefab, new Vector3(-100, -100, -100), Quaternion.identity);
     }
 
     public void DespawnCharacterFinal(NetworkObject characterNetworkObject)
