@@ -739,7 +739,7 @@ public class MainGameplayController : NetworkBehaviour, ITurnSystem
             return;
         }
 
-        var no = Runner.Spawn(playerControllerPrefab, new Vector3(position.x * 2, 1, position.y * 2), Quaternion.identity,
+        var no = Runner.Spawn(playerControllerPrefab, new Vector3(position.x * GridMakerConstants.cellSize, 1, position.y * GridMakerConstants.cellSize), Quaternion.identity,
             pref, (runner, NO) => PlayerControllerInitialize_BeforeSpawn(runner, NO, pref, allPlayerInfo, position));
     }
 
@@ -792,7 +792,7 @@ public class MainGameplayController : NetworkBehaviour, ITurnSystem
             return null;
         }
 
-        return Runner.Spawn(characterPrefab, new Vector3(gp.x * 2, 1, gp.y * 2), Quaternion.identity, pref,
+        return Runner.Spawn(characterPrefab, new Vector3(gp.x * GridMakerConstants.cellSize, 1, gp.y * GridMakerConstants.cellSize), Quaternion.identity, pref,
             (runner, NO) => CharacterControllerInitialize_BeforeSpawn(runner, NO, gp, pref, characterId));
     }
 
@@ -947,7 +947,7 @@ public class MainGameplayController : NetworkBehaviour, ITurnSystem
             return;
         }
 
-        var no = Runner.Spawn(wallPrefab, new Vector3(position.x * 2, 1, position.y * 2), Quaternion.identity, onBeforeSpawned: (runner, NO) =>
+        var no = Runner.Spawn(wallPrefab, new Vector3(position.x * GridMakerConstants.cellSize, 1, position.y * GridMakerConstants.cellSize), Quaternion.identity, onBeforeSpawned: (runner, NO) =>
             WallControllerInitialize_BeforeSpawn(runner, NO, position));
     }
 
