@@ -5,7 +5,7 @@ public class AttackCounterSecret : Secret
 {
     public override BuffTypes BuffType => BuffTypes.Secret;
 
-    public AttackCounterSecret(IBuffSystem buffedUnit, int buffIndex, BuffApplier baff) : base(buffedUnit, buffIndex, baff)
+    public AttackCounterSecret(IBuffSystem buffedUnit, int buffIndex, BuffApplier buffApplier) : base(buffedUnit, buffIndex, buffApplier)
     {
     }
 

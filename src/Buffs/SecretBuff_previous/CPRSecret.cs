@@ -7,7 +7,7 @@ public class CPRSecret : Secret
 {
     public override BuffTypes BuffType => BuffTypes.Secret;
 
-    public CPRSecret(IBuffSystem buffedUnit, int buffIndex, BuffApplier baff) : base(buffedUnit, buffIndex, baff)
+    public CPRSecret(IBuffSystem buffedUnit, int buffIndex, BuffApplier buffApplier) : base(buffedUnit, buffIndex, buffApplier)
     {
     }
 

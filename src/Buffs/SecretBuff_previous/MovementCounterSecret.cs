@@ -7,7 +7,7 @@ public abstract class Secret : Buff
 {
     public override BuffTypes BuffType => BuffTypes.Secret;
 
-    public Secret(IBuffSystem buffedUnit, int buffIndex, BuffApplier baff) : base(buffedUnit, buffIndex, baff)
+    public Secret(IBuffSystem buffedUnit, int buffIndex, BuffApplier buffApplier) : base(buffedUnit, buffIndex, buffApplier)
     {
     }
 }
@@ -16,7 +16,7 @@ public class MovementCounterSecret : Secret
 {
     public override BuffTypes BuffType => BuffTypes.Secret;
 
-    public MovementCounterSecret(IBuffSystem buffedUnit, int buffIndex, BuffApplier baff) : base(buffedUnit, buffIndex, baff)
+    public MovementCounterSecret(IBuffSystem buffedUnit, int buffIndex, BuffApplier buffApplier) : base(buffedUnit, buffIndex, buffApplier)
     {
     }
 

@@ -8,7 +8,7 @@ public class PlayerActionCounterSecret : Secret
 {
     public override BuffTypes BuffType => BuffTypes.Secret;
 
-    public PlayerActionCounterSecret(IBuffSystem buffedUnit, int buffIndex, BuffApplier baff) : base(buffedUnit, buffIndex, baff)
+    public PlayerActionCounterSecret(IBuffSystem buffedUnit, int buffIndex, BuffApplier buffApplier) : base(buffedUnit, buffIndex, buffApplier)
     {
     }
 

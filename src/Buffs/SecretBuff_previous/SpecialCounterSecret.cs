@@ -6,7 +6,7 @@ public class SpecialCounterSecret : Secret
 {
     public override BuffTypes BuffType => BuffTypes.Secret;
 
-    public SpecialCounterSecret(IBuffSystem buffedUnit, int buffIndex, BuffApplier baff) : base(buffedUnit, buffIndex, baff)
+    public SpecialCounterSecret(IBuffSystem buffedUnit, int buffIndex, BuffApplier buffApplier) : base(buffedUnit, buffIndex, buffApplier)
     {
     }
 

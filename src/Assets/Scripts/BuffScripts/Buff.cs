@@ -72,11 +72,11 @@ public abstract class Buff
         { 100002, new int[] {11, 1} }       // SpecialActionBlockConstant
     };
 
-    protected Buff(IBuffSystem buffedUnit, int buffIndex, BuffApplier baff)
+    protected Buff(IBuffSystem buffedUnit, int buffIndex, BuffApplier buffApplier)
     {
         this.affectedUnitBuffSystem = buffedUnit;
         this.buffIndex = buffIndex;
-        this.buffApplier = baff;
+        this.buffApplier = buffApplier;
     }
 
 
