@@ -508,8 +508,8 @@ public class MainGameplayController : NetworkBehaviour, ITurnSystem
                     var randomListOfTargets = randomUnitSelected.GetValidPositionsPrimitive(new GridPositionFusion[0]);
                     var randomPositions = randomListOfTargets.ToArray();
                     var indexOfPositionToPlayUnit = generator.Next(0, randomPositions.Length);
-                    var indexOfPosition = randomPositions[indexOfPositionToPlayUnit];
-                    randomUnitSelected.Invoke(CurrentPlayerTurn, new GridPosition[]{indexOfPosition});
+                    var positionToPlayUnit = randomPositions[indexOfPositionToPlayUnit];
+                    randomUnitSelected.Invoke(CurrentPlayerTurn, new GridPosition[]{positionToPlayUnit});
                     playerControllerReferences[CurrentPlayerTurn].InitialRemoveFromDeck(pregameUnitIds[randomUnitSelectedIndex]);
                 }
                 doTurnChangeCheck = false;
@@ -598,19 +598,19 @@ public class MainGameplayController : NetworkBehaviour, ITurnSystem
             {
                 if (turnSystem.GetCurrentTurnCycleCount() > 1)
                 {
-                    var nextMaxTurn = Mathf.Min(StaticGameProperties.MAX_PLAYER_STAMINA, newPlayerReference.MaxStamina + StaticGameProperties.INCREMENT_PLAYER_STAMINA);
-                    newPlayerReference.SetMaxStamina(nextMaxTurn);
+                    var nextMaxStamina = Mathf.Min(StaticGameProperties.MAX_PLAYER_STAMINA, newPlayerReference.MaxStamina + StaticGameProperties.INCREMENT_PLAYER_STAMINA);
+                    newPlayerReference.SetMaxStamina(nextMaxStamina);
                 }
             }
             newPlayerReference.SetCurrentStamina(newPlayerReference.MaxStamina + newPlayerReference.ReplenishStaminaModifier);
 
             // Update all character stamina and trigger local update
-            foreach (var pc in welbevexCharacterControllerReferences.Values.ToArray())
+            foreach (var characterController in welbevexCharacterControllerReferences.Values.ToArray())
             {
-                if (pc.Faction == newPlayerReference.Faction)
+                if (characterController.Faction == newPlayerReference.Faction)
                 {
-                    pc.CurrentStamina = pc.MaxStamina + pc.ReplenishStaminaModifier;
-                    pc.RPC_UpdateCharacterInterface();
+                    characterController.CurrentStamina = characterController.MaxStamina + characterController.ReplenishStaminaModifier;
+                    characterController.RPC_UpdateCharacterInterface();
                 }
             }
 
@@ -960,11 +960,11 @@ public class MainGameplayController : NetworkBehaviour, ITurnSystem
     [UsedImplicitly]
     public static void OnTurnChange(Changed<MainGameplayController> mgc)
     {
-       var oldTurn = (int)mgc.Behaviour.CurrentPlayerTurn;
-       mgc.LoadOld();
        var newTurn = (int)mgc.Behaviour.CurrentPlayerTurn;
+       mgc.LoadOld();
+       var oldTurn = (int)mgc.Behaviour.CurrentPlayerTurn;
 
-       var turnChange = new TurnChangeEventPrimitiveArgs(newTurn, oldTurn);
+       var turnChange = new TurnChangeEventPrimitiveArgs(oldTurn, newTurn);
        mgc.LoadNew();
 
        //Emit this event
@@ -991,14 +991,14 @@ public class MainGameplayController : NetworkBehaviour, ITurnSystem
     private bool VictoryConditionCheck(PlayerRef targetPlayer)
     {
         var unitCount = 0;
-        foreach (var occtrfc in welbevexCharacterControllerReferences)
+        foreach (var characterReference in welbevexCharacterControllerReferences)
         {
-            if (occtrfc.Value.Faction == ((PlayerRef)100).RawEncoded)
+            if (characterReference.Value.Faction == ((PlayerRef)100).RawEncoded)
             {
                 continue;
             }
 
-            if (factionPlayerMap[occtrfc.Value.Faction].Contains(targetPlayer))
+            if (factionPlayerMap[characterReference.Value.Faction].Contains(targetPlayer))
             {
                 unitCount++;
             }
