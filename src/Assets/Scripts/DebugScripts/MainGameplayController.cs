@@ -798,76 +798,76 @@ public class MainGameplayController : NetworkBehaviour, ITurnSystem
 
     private void CharacterControllerInitialize_BeforeSpawn(NetworkRunner runner, NetworkObject obj, GridPosition gp, PlayerRef pref, int charId)
     {
-        var occ = obj.GetComponent<WelbevexCharacterController>();
-        var cd = CardModel.GetCardData(charId);
+        var character = obj.GetComponent<WelbevexCharacterController>();
+        var characterData = CardModel.GetCardData(charId);
 
-        occ.SetGridPosition(new GridPositionFusion(gp));
-        occ.Faction = pref.RawEncoded;
-        occ.SetMaxStamina(StaticGameProperties.CHARACTER_STAMINA);
-        occ.SetCurrentStamina(StaticGameProperties.CHARACTER_STAMINA);
+        character.SetGridPosition(new GridPositionFusion(gp));
+        character.Faction = pref.RawEncoded;
+        character.SetMaxStamina(StaticGameProperties.CHARACTER_STAMINA);
+        character.SetCurrentStamina(StaticGameProperties.CHARACTER_STAMINA);
 
-        occ.CharacterId = charId;
-        occ.Name = cd.Name;
-        occ.ClassName = cd.ClassName;
+        character.CharacterId = charId;
+        character.Name = characterData.Name;
+        character.ClassName = characterData.ClassName;
 
         // Movement Stats
-        occ.MovementType = cd.MovementStats.MovementId;
-        occ.MovementRange = cd.MovementStats.MovementRange;
-        occ.BaseMovementRange = cd.MovementStats.MovementRange;
-        occ.MovementBlockedCharacter = false;
+        character.MovementType = characterData.MovementStats.MovementId;
+        character.MovementRange = characterData.MovementStats.MovementRange;
+        character.BaseMovementRange = characterData.MovementStats.MovementRange;
+        character.MovementBlockedCharacter = false;
 
         // Attack Stats
-        occ.AttackType = cd.AttackStats.AttackId;
-        occ.AttackDamage = cd.AttackStats.AttackPower;
-        occ.AttackRange = cd.AttackStats.AttackRange;
-        occ.BaseAttackDamage = cd.AttackStats.AttackPower;
-        occ.BaseAttackRange = cd.AttackStats.AttackRange;
-        occ.AttackBlockedCharacter = false;
+        character.AttackType = characterData.AttackStats.AttackId;
+        character.AttackDamage = characterData.AttackStats.AttackPower;
+        character.AttackRange = characterData.AttackStats.AttackRange;
+        character.BaseAttackDamage = characterData.AttackStats.AttackPower;
+        character.BaseAttackRange = characterData.AttackStats.AttackRange;
+        character.AttackBlockedCharacter = false;
 
         // Ability Stats
-        occ.SpecialType = cd.SpecialStats.SpecialId;
-        occ.SpecialBlockedCharacter = false;
+        character.SpecialType = characterData.SpecialStats.SpecialId;
+        character.SpecialBlockedCharacter = false;
 
         // Health Stats
-        occ.HealthType = cd.HealthStats.HealthId;
-        occ.BaseMaxHealth = cd.HealthStats.MaxHealth;
-        occ.CurrentHealth = cd.HealthStats.MaxHealth;
-        occ.CurrentMaxHealth = cd.HealthStats.MaxHealth;
+        character.HealthType = characterData.HealthStats.HealthId;
+        character.BaseMaxHealth = characterData.HealthStats.MaxHealth;
+        character.CurrentHealth = characterData.HealthStats.MaxHealth;
+        character.CurrentMaxHealth = characterData.HealthStats.MaxHealth;
 
         // Aura Stats
-        occ.CurrentAuraId = cd.AuraStats.AuraId;
+        character.CurrentAuraId = characterData.AuraStats.AuraId;
 
         
-        occ.EntryId = cd.EntryStats.EntryId;
+        character.EntryId = characterData.EntryStats.EntryId;
 
-        occ.EncoreId = cd.EncoreStats.EncoreId;
+        character.EncoreId = characterData.EncoreStats.EncoreId;
 
 
 
-        welbevexCharacterControllerReferences[obj] = occ;
-        var f = occ.Faction;
+        welbevexCharacterControllerReferences[obj] = character;
+        var f = character.Faction;
 
-        var buff = occ.ApplyBuff(100000);
+        var buff = character.ApplyBuff(100000);
         buff.AddListener_OnGame(pref, BuffListenerType.TurnEndResolve);
 
-        var buff2 = occ.ApplyBuff(100001);
+        var buff2 = character.ApplyBuff(100001);
         buff2.AddListener_OnGame(pref, BuffListenerType.TurnEndResolve);
 
-        var buff3 = occ.ApplyBuff(100002);
+        var buff3 = character.ApplyBuff(100002);
         buff3.AddListener_OnGame(pref, BuffListenerType.TurnEndResolve);
 
         switch (pref.RawEncoded) {
             case 1:
-                occ.characterColor = new Color(0, 200 / 255f, 0);
+                character.characterColor = new Color(0, 200 / 255f, 0);
                 break;
             case 2:
-                occ.characterColor = new Color(200 / 255f, 0, 200 / 255f);
+                character.characterColor = new Color(200 / 255f, 0, 200 / 255f);
                 break;
             case 3:
-                occ.characterColor = new Color(200 / 255f, 0, 0);
+                character.characterColor = new Color(200 / 255f, 0, 0);
                 break;
             default:
-                occ.characterColor = new Color(0, 0, 0);
+                character.characterColor = new Color(0, 0, 0);
                 break;
         }
 
