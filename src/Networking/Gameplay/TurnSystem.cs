@@ -11,9 +11,9 @@ internal class TurnSystem
 
     public TurnSystem(Dictionary<PlayerRef, PlayerInfo> players)
     {
-        activePlayers = players.Where(p => p.Value.PlayerRole == Role.Player).ToArray().Select(play =>
+        activePlayers = players.Where(p => p.Value.PlayerRole == Role.Player).ToArray().Select(player =>
         {
-            return play.Key;
+            return player.Key;
         }).ToList();
 
         ListExtension.Shuffle(activePlayers);

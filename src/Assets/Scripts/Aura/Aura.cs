@@ -51,12 +51,12 @@ public class Aura
                 break;
             }
 
-            if (!(currentCharacter is IFactionSystem processed))
+            if (!(currentCharacter is IFactionSystem currentCharacterFaction))
             {
                 continue;
             }
 
-            if(processed.Faction != (auraOwner as IFactionSystem).Faction)
+            if(currentCharacterFaction.Faction != (auraOwner as IFactionSystem).Faction)
             {
                 continue;
             }

@@ -333,11 +333,11 @@ public partial class WelbevexCharacterController : NetworkBehaviour, IHealthSyst
 
      private void UpdateCharacterFromBuffs()
      {
-          ICharacter IBaseStats = this;
+          ICharacter characterStats = this;
           var snareableStats = this as IStatusEffectSystem;
 
-          int AttackDamageMod = IBaseStats.BaseAttackDamage;
-          int AttackRangeMod = IBaseStats.BaseAttackRange;
+          int AttackDamageMod = characterStats.BaseAttackDamage;
+          int AttackRangeMod = characterStats.BaseAttackRange;
           int MovementRangeMod = 0;
 
           //neg statuses
@@ -398,9 +398,9 @@ public partial class WelbevexCharacterController : NetworkBehaviour, IHealthSyst
                }
           }
 
-          IBaseStats.AttackDamage = AttackDamageMod;
-          IBaseStats.AttackRange = AttackRangeMod;
-          IBaseStats.MovementRange = IBaseStats.BaseMovementRange + MovementRangeMod;
+          characterStats.AttackDamage = AttackDamageMod;
+          characterStats.AttackRange = AttackRangeMod;
+          characterStats.MovementRange = characterStats.BaseMovementRange + MovementRangeMod;
 
           snareableStats.Untargetable = Untargetable;
 
@@ -416,9 +416,9 @@ public partial class WelbevexCharacterController : NetworkBehaviour, IHealthSyst
                snareableStats.Disarmed = Disarm;
           }
 
-          IBaseStats.MovementBlockedCharacter = MoveActionBlock;
-          IBaseStats.AttackBlockedCharacter = AttackActionBlock;
-          IBaseStats.SpecialBlockedCharacter = SpecialActionBlock;
+          characterStats.MovementBlockedCharacter = MoveActionBlock;
+          characterStats.AttackBlockedCharacter = AttackActionBlock;
+          characterStats.SpecialBlockedCharacter = SpecialActionBlock;
 
           snareableStats.MovementCountered = MovementCounterBuffer;
           snareableStats.AttackCountered = AttackCounterBuffer;
