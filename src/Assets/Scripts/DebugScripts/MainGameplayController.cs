@@ -881,9 +881,9 @@ public class MainGameplayController : NetworkBehaviour, ITurnSystem
             Log.Debug("Non-State Authority attempting to spawn a unit (not inherently wrong, but wrong in this context)");
             return null;
         }
-        var scene = AssetBundle.LoadFromFile(assetBundlePath);
-        var prefab = scene.LoadAllAssets<GameObject>()[0];
-        scene.Unload(false);
+        var assetBundle = AssetBundle.LoadFromFile(assetBundlePath);
+        var prefab = assetBundle.LoadAllAssets<GameObject>()[0];
+        assetBundle.Unload(false);
         
         // For RPC spawning of the prefab
         RPC_SpawnUnsyncProxyPrefab(vector, quaternion, assetBundlePath);
@@ -896,9 +896,9 @@ public class MainGameplayController : NetworkBehaviour, ITurnSystem
     private void RPC_SpawnUnsyncProxyPrefab(Vector3 vector, Quaternion quaternion, NetworkString<_128> path)
     {
         Debug.Log("Spawning an unsynced prefab on proxy");
-        var scene = AssetBundle.LoadFromFile(path.ToString());
-        var prefab = scene.LoadAllAssets<GameObject>()[0];
-        scene.Unload(false);
+        var assetBundle = AssetBundle.LoadFromFile(path.ToString());
+        var prefab = assetBundle.LoadAllAssets<GameObject>()[0];
+        assetBundle.Unload(false);
         
         Instantiate<GameObject>(prefab, vector, quaternion);
     }
