@@ -8,7 +8,7 @@ public class Card_CurryRice:ICardAction{
     private static readonly int card_id = 10007;
     private static readonly int card_cost = 0;
 
-    private static readonly string spotlightActionPrefabPath = Path.Combine(Application.streamingAssetsPath,"AssetBundles/prefabs/curryrice");
+    private static readonly string curryRiceActionPrefabPath = Path.Combine(Application.streamingAssetsPath,"AssetBundles/prefabs/curryrice");
     public static readonly int CURRY_RICE_STAMINA_GAIN = 1;
 
     FusionGameplayPlayerController playerController;

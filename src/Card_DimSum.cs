@@ -8,7 +8,7 @@ using System.IO;
 public class Card_DimSum:ICardAction{
     private static readonly int card_id = 10002;
     private static readonly int card_cost = 1;
-    private static readonly string spotlightActionPrefabPath = Path.Combine(Application.streamingAssetsPath,"AssetBundles/prefabs/dimsum");
+    private static readonly string dimSumActionPrefabPath = Path.Combine(Application.streamingAssetsPath,"AssetBundles/prefabs/dimsum");
     public static readonly int DIMSUM_HEAL = 3;
 
     FusionGameplayPlayerController playerController;
@@ -70,7 +70,7 @@ public class Card_DimSum:ICardAction{
     private IEnumerator Dimsum(GridPosition position, PathfindingController.UnitReferences unitReferences){
         
         
-        var effect = MainGameplayController.Instance.SpawnUnsycProxyPrefab(position.GetWorldPosition(2f),Quaternion.Euler(0,0,0),spotlightActionPrefabPath);
+        var effect = MainGameplayController.Instance.SpawnUnsycProxyPrefab(position.GetWorldPosition(2f),Quaternion.Euler(0,0,0),dimSumActionPrefabPath);
         float effectLifeTime = effect.GetComponent<DimSum_ActionController>().GetActionDuration();
         yield return new WaitForSeconds(effectLifeTime/2);
         if(unitReferences.WelbevexCharacterController!=null){

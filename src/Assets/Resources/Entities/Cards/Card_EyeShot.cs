@@ -19,7 +19,7 @@ public class Card_EyeShot : ICardAction
     public int MandatorySelectionCount => 1;
     public string ActionName => "PlayCard_EyeShot";
 
-    static readonly string spotlightActionPrefabPath = Path.Combine(Application.streamingAssetsPath, "AssetBundles/prefabs/eyeshot");
+    static readonly string eyeShotActionPrefabPath = Path.Combine(Application.streamingAssetsPath, "AssetBundles/prefabs/eyeshot");
     public static readonly int EYESHOT_STAMINA_REDUCTION = 2;
 
     public void Setup(FusionGameplayPlayerController playerController)
