@@ -39,7 +39,7 @@ public class Card_EyeShot : ICardAction
                 continue;
             }
 
-            if(((IFactionSystem)playerController).Faction != playerReferences.FactionSystem.Faction){
+            if(playerController.Faction != playerReferences.FactionSystem.Faction){
                 validPositions.Add(position);
             }
         }
@@ -70,7 +70,7 @@ public class Card_EyeShot : ICardAction
             return false;
         }
 
-        if(playerReferences.FactionSystem.Faction == ((IFactionSystem)playerController).Faction){
+        if(playerReferences.FactionSystem.Faction == playerController.Faction){
             Debug.LogError("Attempting to cast adbreak on a friendly player ");
             return false;
         }

@@ -33,7 +33,7 @@ public class Card_KopiJab : ICardAction
         List<GridPosition> allCharacters = PathfindingController.Instance.FindAllCharactersPrimitive();
         foreach(GridPosition position in allCharacters){
             PathfindingController.UnitReferences unitReferences = PathfindingController.Instance.GetCharacterReferenceOnGridPositionPrimitive(position);
-            if(unitReferences.FactionSystemReference != null && ((IFactionSystem)playerController).Faction == unitReferences.FactionSystemReference.Faction){
+            if(unitReferences.FactionSystemReference != null && playerController.Faction == unitReferences.FactionSystemReference.Faction){
                 validPositions.Add(position);
             } 
         }
@@ -58,7 +58,7 @@ public class Card_KopiJab : ICardAction
 
         PathfindingController.UnitReferences unitReferences = PathfindingController.Instance.GetCharacterReferenceOnGridPositionPrimitive(targetPositions[0]);
         if(unitReferences.FactionSystemReference != null){
-            if(unitReferences.FactionSystemReference.Faction != ((IFactionSystem)playerController).Faction){
+            if(unitReferences.FactionSystemReference.Faction != playerController.Faction){
                 Debug.LogError("Attempting to kopi jab a non-allied");
                 return false;
             }

@@ -36,7 +36,7 @@ public class Card_AdBreak : ICardAction
             {
                 continue;
             }
-            if (((IFactionSystem)playerController).Faction == onGrid.FactionSystem.Faction)
+            if (playerController.Faction == onGrid.FactionSystem.Faction)
             {
                 continue;
             }
@@ -47,9 +47,9 @@ public class Card_AdBreak : ICardAction
 
     public bool ValidateAction(GridPosition[] targetPositions)
     {
-        if (targetPositions.Length > ((IAction)this).SelectionCount || targetPositions.Length == 0)
+        if (targetPositions.Length > SelectionCount || targetPositions.Length == 0)
         {
-            Debug.LogError($"Target Positions ({targetPositions.Length}) is more than max targets ({((IAction)this).SelectionCount}");
+            Debug.LogError($"Target Positions ({targetPositions.Length}) is more than max targets ({SelectionCount}");
             return false;
         }
 
@@ -71,7 +71,7 @@ public class Card_AdBreak : ICardAction
             return false;
         }
 
-        if (playerReference.FactionSystem.Faction == ((IFactionSystem)playerController).Faction)
+        if (playerReference.FactionSystem.Faction == playerController.Faction)
         {
             Debug.LogError("Attempting to cast adbreak on a friendly player ");
             return false;

@@ -45,9 +45,9 @@ public class Card_AlarmClock : ICardAction
 
     public bool ValidateAction(GridPosition[] targetPositions)
     {
-        if (targetPositions.Length > ((IAction)this).SelectionCount || targetPositions.Length == 0)
+        if (targetPositions.Length > SelectionCount || targetPositions.Length == 0)
         {
-            Debug.LogError($"Target Positions ({targetPositions.Length}) is more than max targets ({((IAction)this).SelectionCount}");
+            Debug.LogError($"Target Positions ({targetPositions.Length}) is more than max targets ({SelectionCount}");
             return false;
         }
 
