@@ -114,18 +114,18 @@ public class Card_PaparazziExpert : ICardAction
 
 		var spawnedCharacter = MainGameplayController.Instance.SpawnCharacter(targetPositions[0], sender, card_id);
 
-        var entry = spawnedCharacter.GetComponent<WelbevexCharacterController>();
+        var characterController = spawnedCharacter.GetComponent<WelbevexCharacterController>();
 
-		var singleApplyBuff = entry.GetEntryAction() as Entry_SingleApplyBuff;
+		var singleApplyBuff = characterController.GetEntryAction() as Entry_SingleApplyBuff;
 
 		singleApplyBuff.SetBuffId(PAPARAZZI_BUFF_ID);
 
 		if (targetPositions.Length >= 2)
 		{
-			var gp = entry.GetGridPosition();
+			var gp = characterController.GetGridPosition();
 			Vector3 dir = new Vector3(targetPositions[1].x - gp.x, targetPositions[1].y - gp.y);
 			float angle = Mathf.Atan2(dir.x, dir.y) * Mathf.Rad2Deg;
-			entry.RotateCharacter(Quaternion.Euler(0f, angle, 0));
+			characterController.RotateCharacter(Quaternion.Euler(0f, angle, 0));
 			singleApplyBuff.EntryInvoke(new GridPosition[] { targetPositions[1] });	
 		}
 		else

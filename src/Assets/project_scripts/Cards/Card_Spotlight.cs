@@ -42,12 +42,12 @@ public class Card_Spotlight : ICardAction
 
 		var characterPositions = PathfindingController.Instance.FindAllCharactersPrimitive();
 
-		foreach (var character in characterPositions)
+		foreach (var characterPosition in characterPositions)
 		{
-			var characterRef = PathfindingController.Instance.GetCharacterReferenceOnGridPositionPrimitive(character);
+			var characterRef = PathfindingController.Instance.GetCharacterReferenceOnGridPositionPrimitive(characterPosition);
 			if (!this.playerController.Faction.Equals(characterRef.FactionSystemReference?.Faction))
 			{
-				positions.Add(character);
+				positions.Add(characterPosition);
 			}
 		}
 

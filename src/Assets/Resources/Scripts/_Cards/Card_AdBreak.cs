@@ -28,15 +28,15 @@ public class Card_AdBreak : ICardAction
     public List<GridPosition> GetValidPositionsPrimitive(GridPositionFusion[] positionsSoFar)
     {
         List<GridPosition> positionList = new List<GridPosition>();
-        List<GridPosition> targetPositions = PathfindingController.Instance.FindAllPlayersPrimitive();
-        foreach (GridPosition position in targetPositions)
+        List<GridPosition> playerPositions = PathfindingController.Instance.FindAllPlayersPrimitive();
+        foreach (GridPosition position in playerPositions)
         {
-            PathfindingController.PlayerReferences onGrid = PathfindingController.Instance.GetPlayerReferencesOnGridPositionPrimitive(position);
-            if (onGrid.FactionSystem == null)
+            PathfindingController.PlayerReferences playerReference = PathfindingController.Instance.GetPlayerReferencesOnGridPositionPrimitive(position);
+            if (playerReference.FactionSystem == null)
             {
                 continue;
             }
-            if (playerController.Faction == onGrid.FactionSystem.Faction)
+            if (playerController.Faction == playerReference.FactionSystem.Faction)
             {
                 continue;
             }
@@ -87,7 +87,7 @@ public class Card_AdBreak : ICardAction
 
         MainGameplayController.Instance.EnqueueSequentialAnimation(AdBlock(targetPositions[0],playerReference));
     }
-    private IEnumerator AdBlock(GridPosition positions,PathfindingController.PlayerReferences playerReferences)
+    private IEnumerator AdBlock(GridPosition position,PathfindingController.PlayerReferences playerReferences)
     {
         yield return new WaitForSeconds(1f);
     }

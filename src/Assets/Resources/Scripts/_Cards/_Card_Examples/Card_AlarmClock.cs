@@ -27,13 +27,13 @@ public class Card_AlarmClock : ICardAction
     public List<GridPosition> GetValidPositionsPrimitive(GridPositionFusion[] positionsSoFar)
     {
         List<GridPosition> positionList = new List<GridPosition>();
-        List<GridPosition> targetPositions = PathfindingController.Instance.FindAllCharactersPrimitive();
-        foreach (GridPosition position in targetPositions)
+        List<GridPosition> characterPositions = PathfindingController.Instance.FindAllCharactersPrimitive();
+        foreach (GridPosition position in characterPositions)
         {
-            PathfindingController.UnitReferences onGrid = PathfindingController.Instance.GetCharacterReferenceOnGridPositionPrimitive(position);
-            int[] findCoffee = onGrid.BuffSystemReference.FindBuffPrimitive((int)BuffEnum.drink_coffee);
-            int[] findChai = onGrid.BuffSystemReference.FindBuffPrimitive((int)BuffEnum.drink_chai);
-            int[] findMilk = onGrid.BuffSystemReference.FindBuffPrimitive((int)BuffEnum.drink_milk);
+            PathfindingController.UnitReferences unitReferences = PathfindingController.Instance.GetCharacterReferenceOnGridPositionPrimitive(position);
+            int[] findCoffee = unitReferences.BuffSystemReference.FindBuffPrimitive((int)BuffEnum.drink_coffee);
+            int[] findChai = unitReferences.BuffSystemReference.FindBuffPrimitive((int)BuffEnum.drink_chai);
+            int[] findMilk = unitReferences.BuffSystemReference.FindBuffPrimitive((int)BuffEnum.drink_milk);
             if ((findCoffee.Length + findChai.Length + findMilk.Length) > 0 ) //Has drink
             {
                 positionList.Add(position);
@@ -72,26 +72,26 @@ public class Card_AlarmClock : ICardAction
 
     public void Invoke(PlayerRef sender, GridPosition[] targetPositions)
     {
-        PathfindingController.UnitReferences playerReference = PathfindingController.Instance.GetCharacterReferenceOnGridPositionPrimitive(targetPositions[0]);
+        PathfindingController.UnitReferences unitReferences = PathfindingController.Instance.GetCharacterReferenceOnGridPositionPrimitive(targetPositions[0]);
         
-        int[] findCoffee = playerReference.BuffSystemReference.FindBuffPrimitive((int)BuffEnum.drink_coffee);
-        int[] findChai = playerReference.BuffSystemReference.FindBuffPrimitive((int)BuffEnum.drink_chai);
-        int[] findMilk = playerReference.BuffSystemReference.FindBuffPrimitive((int)BuffEnum.drink_milk);
+        int[] findCoffee = unitReferences.BuffSystemReference.FindBuffPrimitive((int)BuffEnum.drink_coffee);
+        int[] findChai = unitReferences.BuffSystemReference.FindBuffPrimitive((int)BuffEnum.drink_chai);
+        int[] findMilk = unitReferences.BuffSystemReference.FindBuffPrimitive((int)BuffEnum.drink_milk);
 
         for (int i = 0; i < findCoffee.Length; i++)
         {
-            playerReference.BuffSystemReference.RemoveBuff(findCoffee[i]);
+            unitReferences.BuffSystemReference.RemoveBuff(findCoffee[i]);
         }
         for (int i = 0; i < findChai.Length; i++)
         {
-            playerReference.BuffSystemReference.RemoveBuff(findChai[i]);
+            unitReferences.BuffSystemReference.RemoveBuff(findChai[i]);
         }
         for (int i = 0; i < findMilk.Length; i++)
         {
-            playerReference.BuffSystemReference.RemoveBuff(findMilk[i]);
+            unitReferences.BuffSystemReference.RemoveBuff(findMilk[i]);
         }
 
-        MainGameplayController.Instance.EnqueueSequentialAnimation(AlarmClock(targetPositions[0],playerReference));
+        MainGameplayController.Instance.EnqueueSequentialAnimation(AlarmClock(targetPositions[0],unitReferences));
     }
 
     IEnumerator AlarmClock(GridPosition position, PathfindingController.UnitReferences unitReferences)
