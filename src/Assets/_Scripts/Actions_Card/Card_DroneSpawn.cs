@@ -61,6 +61,6 @@ public class Card_DroneSpawn : ICardAction
         System.Random r = new System.Random();
         int position_selection = r.Next(0, unoccupiedPaths.Count);
 
-        NetworkObject go = MainGameplayController.Instance.SpawnCharacter(unoccupiedPaths[position_selection], sender, 2);
+        MainGameplayController.Instance.SpawnCharacter(unoccupiedPaths[position_selection], sender, 2);
     }
 }
