@@ -19,7 +19,7 @@ public class Card_EyeShot : ICardAction
     public int MandatorySelectionCount => 1;
     public string ActionName => "PlayCard_EyeShot";
 
-    static readonly string spotlightActionPrefabPath = Path.Combine(Application.streamingAssetsPath, "AssetBundles/prefabs/eyeshot");
+    static readonly string eyeShotActionPrefabPath = Path.Combine(Application.streamingAssetsPath, "AssetBundles/prefabs/eyeshot");
     public static readonly int EYESHOT_STAMINA_REDUCTION = 2;
 
     public void Setup(FusionGameplayPlayerController playerController)
@@ -39,7 +39,7 @@ public class Card_EyeShot : ICardAction
                 continue;
             }
 
-            if(((IFactionSystem)playerController).Faction != playerReferences.FactionSystem.Faction){
+            if(playerController.Faction != playerReferences.FactionSystem.Faction){
                 validPositions.Add(position);
             }
         }
@@ -70,7 +70,7 @@ public class Card_EyeShot : ICardAction
             return false;
         }
 
-        if(playerReferences.FactionSystem.Faction == ((IFactionSystem)playerController).Faction){
+        if(playerReferences.FactionSystem.Faction == playerController.Faction){
             Debug.LogError("Attempting to cast adbreak on a friendly player ");
             return false;
         }
