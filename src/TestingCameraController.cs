@@ -65,12 +65,12 @@ public class TestingCameraController : MonoBehaviour
     {
         //does calculations for movement
         float front = userInput.w + userInput.s;
-        float menu = userInput.a + userInput.d;
+        float sideways = userInput.a + userInput.d;
         float vertical = userInput.up + userInput.down;
 
         //applies them to the game view.
         mainTransform.position += mainTransform.forward * front * Time.deltaTime * cameraSpeed;
-        mainTransform.position += mainTransform.right * menu * Time.deltaTime * cameraSpeed;
+        mainTransform.position += mainTransform.right * sideways * Time.deltaTime * cameraSpeed;
         mainTransform.position += mainTransform.up * vertical * Time.deltaTime * cameraSpeed;
         mainTransform.rotation = Quaternion.Euler(yMouseRot, xMouseRot, 0);
         userInput.ResetInput();

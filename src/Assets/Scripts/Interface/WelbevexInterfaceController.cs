@@ -36,10 +36,10 @@ public class WelbevexInterfaceController : MonoBehaviour
     private void Update()
     {
         //Billboarding
-        Quaternion DV = Quaternion.Euler(-character.transform.localEulerAngles) * Quaternion.Euler(-45f, 0f, 0f);
-        if (transform.localRotation != DV)
+        Quaternion billboardRotation = Quaternion.Euler(-character.transform.localEulerAngles) * Quaternion.Euler(-45f, 0f, 0f);
+        if (transform.localRotation != billboardRotation)
         {
-            transform.localRotation = DV;
+            transform.localRotation = billboardRotation;
         }
     }
 

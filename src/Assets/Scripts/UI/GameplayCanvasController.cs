@@ -370,11 +370,11 @@ public class GameplayCanvasController : SimulationBehaviour
             return;
         }
         PlayerCardInterfaceController target = null;
-        foreach(var playerCards in playerCards)
+        foreach(var playerCard in playerCards)
         {
-            if(playerCards.AttachedPlayerGridPosition == position)
+            if(playerCard.AttachedPlayerGridPosition == position)
             {
-                target = playerCards;
+                target = playerCard;
                 break;
             }
         }
@@ -391,11 +391,11 @@ public class GameplayCanvasController : SimulationBehaviour
     public void SetPlayerHighlight(GridPosition position, HighlightType highlight)
     {
         PlayerCardInterfaceController target = null;
-        foreach (var playerCards in playerCards)
+        foreach (var playerCard in playerCards)
         {
-            if (playerCards.AttachedPlayerGridPosition == position)
+            if (playerCard.AttachedPlayerGridPosition == position)
             {
-                target = playerCards;
+                target = playerCard;
                 break;
             }
         }

@@ -77,13 +77,13 @@ public abstract class GridController : NetworkBehaviour
         {
             for (int z = 0; z < h; z++)
             {
-                GridCell _ = Instantiate(floorCube, 
+                GridCell floorCell = Instantiate(floorCube, 
                     new Vector3(x * 2, 0, z * 2),
                     Quaternion.identity, // has to be this
                     floorParent);
-                result[x, z] = _;
-                _.OnClick += GridCell_OnClick;
-                _.InitializeGridCell(x, z);
+                result[x, z] = floorCell;
+                floorCell.OnClick += GridCell_OnClick;
+                floorCell.InitializeGridCell(x, z);
             }
         }
         gridCellArray = result;
@@ -97,13 +97,13 @@ public abstract class GridController : NetworkBehaviour
         playerReservedArray = new GridCell[positions.Length];
         for (int i = 0; i < positions.Length; i++)
         {
-            GridCell parent = Instantiate(floorCubePlayer, 
+            GridCell playerCell = Instantiate(floorCubePlayer, 
                 new Vector3(positions[i].X * 2, 0, positions[i].Y * 2),
                 Quaternion.identity, // has to be this
                 floorParent);
-            playerReservedArray[i] = parent;
-            parent.OnClick += GridCell_OnClick;
-            parent.InitializeGridCell(positions[i].X, positions[i].Y);
+            playerReservedArray[i] = playerCell;
+            playerCell.OnClick += GridCell_OnClick;
+            playerCell.InitializeGridCell(positions[i].X, positions[i].Y);
         }
         localPlayerCellInstantiated = true;
     }

@@ -546,17 +546,17 @@ public partial class PathfindingController : NetworkBehaviour
 
     public PlayerReferences GetPlayerReferencesOnGridPositionPrimitive(GridPosition gridPosition)
     {
-        bool gatcheck = false;
+        bool playerFound = false;
         NetworkId nid = default;
         for (int i = 0; i < pathNodeFusionPlayerReservedList.Length; i++)
         {
             if (pathNodeFusionPlayerReservedList[i].GridPositionFusion == new GridPositionFusion(gridPosition))
             {
                 nid = pathNodeFusionPlayerReservedList[i].OccupantObjectReference;
-                gatcheck = true;
+                playerFound = true;
             }
         }
-        if (!gatcheck)
+        if (!playerFound)
         {
             Debug.LogError($"Trying to get Player on a GridPosition, but there is no player on that grid position {gridPosition.x},{gridPosition.y}");
         }

@@ -904,12 +904,12 @@ public class FusionGameplayPlayerController : NetworkBehaviour, IFactionSystem, 
                     var cardValidStarts = selectedAction.GetValidPositionsPrimitive(playerSelection.GetCurrentSelectedGridPositions()).ToList();
 
                     var cardAcceptedStarts = new List<GridPosition>();
-                    foreach (var action in cardValidStarts)
+                    foreach (var position in cardValidStarts)
                     {
                         //calls the deep validate algorithm (backwards recursion) to see if the selection can be completed
-                        if (PrimitiveDeepValidateAction(selectedAction, playerSelection.GetCurrentSelectedGridPositions().Append(new GridPositionFusion(action)).ToArray()))
+                        if (PrimitiveDeepValidateAction(selectedAction, playerSelection.GetCurrentSelectedGridPositions().Append(new GridPositionFusion(position)).ToArray()))
                         {
-                            cardAcceptedStarts.Add(action);
+                            cardAcceptedStarts.Add(position);
                         }
                     }
 
@@ -963,12 +963,12 @@ public class FusionGameplayPlayerController : NetworkBehaviour, IFactionSystem, 
                     var validStarts = selectedAction.GetValidPositionsPrimitive(playerSelection.GetCurrentSelectedGridPositions()).ToList();
 
                     var acceptedStarts = new List<GridPosition>();
-                    foreach (var action in validStarts)
+                    foreach (var position in validStarts)
                     {
                         //Double Deep check (ie, if its selected (target) along with currently selected, will it have a full third (its not gonna work)
-                        if (PrimitiveDeepValidateAction(selectedAction, playerSelection.GetCurrentSelectedGridPositions().Append(new GridPositionFusion(action)).ToArray()))
+                        if (PrimitiveDeepValidateAction(selectedAction, playerSelection.GetCurrentSelectedGridPositions().Append(new GridPositionFusion(position)).ToArray()))
                         {
-                            acceptedStarts.Add(action);
+                            acceptedStarts.Add(position);
                         }
                     }
 
