@@ -47,7 +47,7 @@ public class GameplayCanvasController : SimulationBehaviour
     [SerializeField] private TextMeshProUGUI toastTextBox;
     [SerializeField] private GameObject toastGameObject;
 
-    private float updateCavnasCooldown = 0.05f;
+    private float updateCanvasCooldown = 0.05f;
     bool playerCardsInitialized = false;
 
     public static GameplayCanvasController Instance { get; private set; }
@@ -133,7 +133,7 @@ public class GameplayCanvasController : SimulationBehaviour
                 currentStaminaText.text = $"YOU have {remainingStamina} stamina left";
             }
 
-            updateCanvasTimestamp = Time.time + updateCavnasCooldown;
+            updateCanvasTimestamp = Time.time + updateCanvasCooldown;
         }
 
         if (Input.GetKeyDown(KeyCode.CapsLock))

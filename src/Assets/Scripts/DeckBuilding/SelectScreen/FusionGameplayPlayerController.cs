@@ -1013,7 +1013,7 @@ public class FusionGameplayPlayerController : NetworkBehaviour, IFactionSystem, 
 
                 bool validMovement = false;
                 bool validAttack = false;
-                bool validSecial = false;
+                bool validSpecial = false;
 
                 var movementAction = tempCharacter.GetAction(ActionKeys.MOVEMENT);
                 if (movementAction != null)
@@ -1030,10 +1030,10 @@ public class FusionGameplayPlayerController : NetworkBehaviour, IFactionSystem, 
                 var specialAction = tempCharacter.GetAction(ActionKeys.SPECIAL);
                 if (specialAction != null)
                 {
-                    validSecial = !SpecialBlockedPlayer && !tempCharacter.SpecialBlockedCharacter && CurrentStamina >= specialAction.StaminaCost && tempCharacter.CurrentStamina >= specialAction.StaminaCost && PrimitiveDeepValidateAction(specialAction);
+                    validSpecial = !SpecialBlockedPlayer && !tempCharacter.SpecialBlockedCharacter && CurrentStamina >= specialAction.StaminaCost && tempCharacter.CurrentStamina >= specialAction.StaminaCost && PrimitiveDeepValidateAction(specialAction);
                 }
 
-                if (!validMovement && !validAttack && !validSecial)
+                if (!validMovement && !validAttack && !validSpecial)
                 {
                     continue;
                 }
