@@ -77,8 +77,8 @@ public class WelbevexInterfaceController : MonoBehaviour
     }
     private void UpdateBuffStatus()
     {
-        ICharacter processedCharacter = character as ICharacter;
-        IStatusEffectSystem statusEffectManager = character as IStatusEffectSystem;
+        ICharacter processedCharacter = character;
+        IStatusEffectSystem statusEffectManager = character;
 
         attackDamageValue.text = Mathf.Max(0, processedCharacter.AttackDamage).ToString();
         attackRangeValue.text = Mathf.Max(0, processedCharacter.AttackRange).ToString();

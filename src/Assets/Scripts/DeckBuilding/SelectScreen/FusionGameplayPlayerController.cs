@@ -1328,7 +1328,7 @@ public class FusionGameplayPlayerController : NetworkBehaviour, IFactionSystem, 
         tempPlayer.PlayerActionBlockedPlayer = playerActionBlock;
         tempPlayer.PlayerActionCounteredPlayer = playerActionCounter;
 
-        ((IStaminaSystem)this).ReplenishStaminaModifier = staminaModifierTotal;
+        ReplenishStaminaModifier = staminaModifierTotal;
 
     }
 
