@@ -527,12 +527,7 @@ public partial class PathfindingController : NetworkBehaviour
         {
             var nob = Runner.FindObject(nid);
             var occ = nob.GetComponent<WelbevexCharacterController>();
-            var iCharacter = (ICharacter)occ;
-            var Ises = (IStatusEffectSystem)occ;
-            var Ifac = (IFactionSystem)occ;
-            var Ibuf = (IBuffSystem)occ;
-            var Ihs = (IHealthSystem)occ;
-            CharacterMap[nid] = new UnitReferences(nob, occ, iCharacter, Ises, Ifac, Ibuf, Ihs);
+            CharacterMap[nid] = new UnitReferences(nob, occ, occ, occ, occ, occ, occ);
 
         }
         return CharacterMap[nid];
@@ -564,11 +559,7 @@ public partial class PathfindingController : NetworkBehaviour
         {
             var nob = Runner.FindObject(nid);
             var fgpc = nob.GetComponent<FusionGameplayPlayerController>();
-            var iCardSystem = (ICardSystem)fgpc;
-            var Ifac = (IFactionSystem)fgpc;
-            var Ibuf = (IBuffSystem)fgpc;
-            var stam = (IStaminaSystem)fgpc;
-            PlayerMap[nid] = new PlayerReferences(nob, fgpc, iCardSystem, Ifac, Ibuf, stam);
+            PlayerMap[nid] = new PlayerReferences(nob, fgpc, fgpc, fgpc, fgpc, fgpc);
         }
         return PlayerMap[nid];
     }
@@ -613,12 +604,7 @@ public partial class PathfindingController : NetworkBehaviour
         }
         var nob = Runner.FindObject(characterNid);
         var occ = nob.GetComponent<WelbevexCharacterController>();
-        var iCharacter = (ICharacter)occ;
-        var Ises = (IStatusEffectSystem)occ;
-        var Ifac = (IFactionSystem)occ;
-        var Ibuf = (IBuffSystem)occ;
-        var Ihs = (IHealthSystem)occ;
-        CharacterMap[characterNid] = new UnitReferences(nob, occ, iCharacter, Ises, Ifac, Ibuf, Ihs);
+        CharacterMap[characterNid] = new UnitReferences(nob, occ, occ, occ, occ, occ, occ);
         CharacterSpawnOnGrid(pos, characterNid);
     }
 
