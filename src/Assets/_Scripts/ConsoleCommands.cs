@@ -42,8 +42,7 @@ public class ConsoleCommands : SimulationBehaviour
         {
             EventSystem.current.SetSelectedGameObject(null);
 
-            string output = inputField.text;
-            ParseCommand(output);
+            ParseCommand(inputField.text);
 
             enterInput = false;
         }

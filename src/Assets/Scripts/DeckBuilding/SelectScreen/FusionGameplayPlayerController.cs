@@ -1276,7 +1276,6 @@ public class FusionGameplayPlayerController : NetworkBehaviour, IFactionSystem, 
 
     private void UpdatePlayerFromBuffs()
     {
-        IPlayer tempPlayer = this;
         bool moveBlock = false;
         bool attackBlock = false;
         bool specialBlock = false;
@@ -1322,11 +1321,11 @@ public class FusionGameplayPlayerController : NetworkBehaviour, IFactionSystem, 
         }
 
 
-        tempPlayer.MovementBlockedPlayer = moveBlock;
-        tempPlayer.AttackBlockedPlayer = attackBlock;
-        tempPlayer.SpecialBlockedPlayer = specialBlock;
-        tempPlayer.PlayerActionBlockedPlayer = playerActionBlock;
-        tempPlayer.PlayerActionCounteredPlayer = playerActionCounter;
+        MovementBlockedPlayer = moveBlock;
+        AttackBlockedPlayer = attackBlock;
+        SpecialBlockedPlayer = specialBlock;
+        PlayerActionBlockedPlayer = playerActionBlock;
+        PlayerActionCounteredPlayer = playerActionCounter;
 
         ReplenishStaminaModifier = staminaModifierTotal;
 

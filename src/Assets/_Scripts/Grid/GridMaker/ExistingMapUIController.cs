@@ -59,8 +59,7 @@ public class ExistingMapUIController : MonoBehaviour
         }
         else
         {
-            MapModel MapModel = global::MapModel.FromGridMap(map);
-            GridMakerController.Instance.SetMapModel(MapModel, UpdateMethod.EDIT);
+            GridMakerController.Instance.SetMapModel(MapModel.FromGridMap(map), UpdateMethod.EDIT);
         }
     }
 
