@@ -8,9 +8,9 @@ public class TestSceneCameraController : CameraController
         //positions camera pointing down at 45 degrees from a specific height at the center of the platform
         //Assumes that the parent is centered correctly     
 
-        float Y = 10f;
-        float x = (width - 1) * 2 / 2f;
-        float z = (height - 1) * 2 / 2f;
+        float Y = GridMakerConstants.cameraControllerHeight;
+        float x = (width - 1) * GridMakerConstants.cellSize / 2f;
+        float z = (height - 1) * GridMakerConstants.cellSize / 2f;
 
         float r = Y / Mathf.Sin(45 * Mathf.Deg2Rad);
         float zVector = z - Mathf.Sqrt(Mathf.Pow(r, 2) - Mathf.Pow(Y, 2));

@@ -48,7 +48,7 @@ public class CameraController : MonoBehaviour
     public virtual void PlaceCamera(int width, int height, int padding, float xOffset, float zOffset)
     {
         // We want to position the camera 10 units vertically above 
-        float yPosition = 10.0f;
+        float yPosition = GridMakerConstants.cameraControllerHeight;
 
         // center of the board in 's' unlike above's centerbaord in its
         float halfWidth = ((width - 1) * GridMakerConstants.cellSize) / 2.0f;

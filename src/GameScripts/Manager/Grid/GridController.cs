@@ -78,7 +78,7 @@ public abstract class GridController : NetworkBehaviour
             for (int z = 0; z < h; z++)
             {
                 GridCell floorCell = Instantiate(floorCube, 
-                    new Vector3(x * 2, 0, z * 2),
+                    new Vector3(x * GridMakerConstants.cellSize, 0, z * GridMakerConstants.cellSize),
                     Quaternion.identity, // has to be this
                     floorParent);
                 result[x, z] = floorCell;
@@ -98,7 +98,7 @@ public abstract class GridController : NetworkBehaviour
         for (int i = 0; i < positions.Length; i++)
         {
             GridCell playerCell = Instantiate(floorCubePlayer, 
-                new Vector3(positions[i].X * 2, 0, positions[i].Y * 2),
+                new Vector3(positions[i].X * GridMakerConstants.cellSize, 0, positions[i].Y * GridMakerConstants.cellSize),
                 Quaternion.identity, // has to be this
                 floorParent);
             playerReservedArray[i] = playerCell;
@@ -179,7 +179,7 @@ public abstract class GridController : NetworkBehaviour
     protected void GenerateSingleWall(GridPosition position)
     {
         GridCell wallTemp = Instantiate(wall, 
-            new Vector3(position.x * 2, 1.5f, position.y * 2), 
+            new Vector3(position.x * GridMakerConstants.cellSize, 1.5f, position.y * GridMakerConstants.cellSize), 
             Quaternion.identity, // has to be this
             wallParent);
         wallTemp.InitializeGridCell(position.x, position.y);

@@ -1244,7 +1244,7 @@ public class FusionGameplayPlayerController : NetworkBehaviour, IFactionSystem, 
         int i = 0;
         while(ServerBuffList.Count > i)
         {
-            if(ServerBuffList[i].BuffApplierType != 0)
+            if(ServerBuffList[i].BuffApplierType != BuffApplier.Normal)
             {
                 i++;
                 continue;
