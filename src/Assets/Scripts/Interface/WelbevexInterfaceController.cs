@@ -36,10 +36,10 @@ public class WelbevexInterfaceController : MonoBehaviour
     private void Update()
     {
         //Billboarding
-        Quaternion DV = Quaternion.Euler(-character.transform.localEulerAngles) * Quaternion.Euler(-45f, 0f, 0f);
-        if (transform.localRotation != DV)
+        Quaternion billboardRotation = Quaternion.Euler(-character.transform.localEulerAngles) * Quaternion.Euler(-45f, 0f, 0f);
+        if (transform.localRotation != billboardRotation)
         {
-            transform.localRotation = DV;
+            transform.localRotation = billboardRotation;
         }
     }
 
@@ -77,8 +77,8 @@ public class WelbevexInterfaceController : MonoBehaviour
     }
     private void UpdateBuffStatus()
     {
-        ICharacter processedCharacter = character as ICharacter;
-        IStatusEffectSystem statusEffectManager = character as IStatusEffectSystem;
+        ICharacter processedCharacter = character;
+        IStatusEffectSystem statusEffectManager = character;
 
         attackDamageValue.text = Mathf.Max(0, processedCharacter.AttackDamage).ToString();
         attackRangeValue.text = Mathf.Max(0, processedCharacter.AttackRange).ToString();

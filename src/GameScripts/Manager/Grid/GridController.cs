@@ -77,13 +77,13 @@ public abstract class GridController : NetworkBehaviour
         {
             for (int z = 0; z < h; z++)
             {
-                GridCell _ = Instantiate(floorCube, 
-                    new Vector3(x * 2, 0, z * 2),
+                GridCell floorCell = Instantiate(floorCube, 
+                    new Vector3(x * GridMakerConstants.cellSize, 0, z * GridMakerConstants.cellSize),
                     Quaternion.identity, // has to be this
                     floorParent);
-                result[x, z] = _;
-                _.OnClick += GridCell_OnClick;
-                _.InitializeGridCell(x, z);
+                result[x, z] = floorCell;
+                floorCell.OnClick += GridCell_OnClick;
+                floorCell.InitializeGridCell(x, z);
             }
         }
         gridCellArray = result;
@@ -97,13 +97,13 @@ public abstract class GridController : NetworkBehaviour
         playerReservedArray = new GridCell[positions.Length];
         for (int i = 0; i < positions.Length; i++)
         {
-            GridCell parent = Instantiate(floorCubePlayer, 
-                new Vector3(positions[i].X * 2, 0, positions[i].Y * 2),
+            GridCell playerCell = Instantiate(floorCubePlayer, 
+                new Vector3(positions[i].X * GridMakerConstants.cellSize, 0, positions[i].Y * GridMakerConstants.cellSize),
                 Quaternion.identity, // has to be this
                 floorParent);
-            playerReservedArray[i] = parent;
-            parent.OnClick += GridCell_OnClick;
-            parent.InitializeGridCell(positions[i].X, positions[i].Y);
+            playerReservedArray[i] = playerCell;
+            playerCell.OnClick += GridCell_OnClick;
+            playerCell.InitializeGridCell(positions[i].X, positions[i].Y);
         }
         localPlayerCellInstantiated = true;
     }
@@ -179,7 +179,7 @@ public abstract class GridController : NetworkBehaviour
     protected void GenerateSingleWall(GridPosition position)
     {
         GridCell wallTemp = Instantiate(wall, 
-            new Vector3(position.x * 2, 1.5f, position.y * 2), 
+            new Vector3(position.x * GridMakerConstants.cellSize, 1.5f, position.y * GridMakerConstants.cellSize), 
             Quaternion.identity, // has to be this
             wallParent);
         wallTemp.InitializeGridCell(position.x, position.y);

@@ -904,12 +904,12 @@ public class FusionGameplayPlayerController : NetworkBehaviour, IFactionSystem, 
                     var cardValidStarts = selectedAction.GetValidPositionsPrimitive(playerSelection.GetCurrentSelectedGridPositions()).ToList();
 
                     var cardAcceptedStarts = new List<GridPosition>();
-                    foreach (var action in cardValidStarts)
+                    foreach (var position in cardValidStarts)
                     {
                         //calls the deep validate algorithm (backwards recursion) to see if the selection can be completed
-                        if (PrimitiveDeepValidateAction(selectedAction, playerSelection.GetCurrentSelectedGridPositions().Append(new GridPositionFusion(action)).ToArray()))
+                        if (PrimitiveDeepValidateAction(selectedAction, playerSelection.GetCurrentSelectedGridPositions().Append(new GridPositionFusion(position)).ToArray()))
                         {
-                            cardAcceptedStarts.Add(action);
+                            cardAcceptedStarts.Add(position);
                         }
                     }
 
@@ -963,12 +963,12 @@ public class FusionGameplayPlayerController : NetworkBehaviour, IFactionSystem, 
                     var validStarts = selectedAction.GetValidPositionsPrimitive(playerSelection.GetCurrentSelectedGridPositions()).ToList();
 
                     var acceptedStarts = new List<GridPosition>();
-                    foreach (var action in validStarts)
+                    foreach (var position in validStarts)
                     {
                         //Double Deep check (ie, if its selected (target) along with currently selected, will it have a full third (its not gonna work)
-                        if (PrimitiveDeepValidateAction(selectedAction, playerSelection.GetCurrentSelectedGridPositions().Append(new GridPositionFusion(action)).ToArray()))
+                        if (PrimitiveDeepValidateAction(selectedAction, playerSelection.GetCurrentSelectedGridPositions().Append(new GridPositionFusion(position)).ToArray()))
                         {
-                            acceptedStarts.Add(action);
+                            acceptedStarts.Add(position);
                         }
                     }
 
@@ -1013,7 +1013,7 @@ public class FusionGameplayPlayerController : NetworkBehaviour, IFactionSystem, 
 
                 bool validMovement = false;
                 bool validAttack = false;
-                bool validSecial = false;
+                bool validSpecial = false;
 
                 var movementAction = tempCharacter.GetAction(ActionKeys.MOVEMENT);
                 if (movementAction != null)
@@ -1030,10 +1030,10 @@ public class FusionGameplayPlayerController : NetworkBehaviour, IFactionSystem, 
                 var specialAction = tempCharacter.GetAction(ActionKeys.SPECIAL);
                 if (specialAction != null)
                 {
-                    validSecial = !SpecialBlockedPlayer && !tempCharacter.SpecialBlockedCharacter && CurrentStamina >= specialAction.StaminaCost && tempCharacter.CurrentStamina >= specialAction.StaminaCost && PrimitiveDeepValidateAction(specialAction);
+                    validSpecial = !SpecialBlockedPlayer && !tempCharacter.SpecialBlockedCharacter && CurrentStamina >= specialAction.StaminaCost && tempCharacter.CurrentStamina >= specialAction.StaminaCost && PrimitiveDeepValidateAction(specialAction);
                 }
 
-                if (!validMovement && !validAttack && !validSecial)
+                if (!validMovement && !validAttack && !validSpecial)
                 {
                     continue;
                 }
@@ -1244,7 +1244,7 @@ public class FusionGameplayPlayerController : NetworkBehaviour, IFactionSystem, 
         int i = 0;
         while(ServerBuffList.Count > i)
         {
-            if(ServerBuffList[i].BuffApplierType != 0)
+            if(ServerBuffList[i].BuffApplierType != BuffApplier.Normal)
             {
                 i++;
                 continue;
@@ -1276,7 +1276,6 @@ public class FusionGameplayPlayerController : NetworkBehaviour, IFactionSystem, 
 
     private void UpdatePlayerFromBuffs()
     {
-        IPlayer tempPlayer = this;
         bool moveBlock = false;
         bool attackBlock = false;
         bool specialBlock = false;
@@ -1322,13 +1321,13 @@ public class FusionGameplayPlayerController : NetworkBehaviour, IFactionSystem, 
         }
 
 
-        tempPlayer.MovementBlockedPlayer = moveBlock;
-        tempPlayer.AttackBlockedPlayer = attackBlock;
-        tempPlayer.SpecialBlockedPlayer = specialBlock;
-        tempPlayer.PlayerActionBlockedPlayer = playerActionBlock;
-        tempPlayer.PlayerActionCounteredPlayer = playerActionCounter;
+        MovementBlockedPlayer = moveBlock;
+        AttackBlockedPlayer = attackBlock;
+        SpecialBlockedPlayer = specialBlock;
+        PlayerActionBlockedPlayer = playerActionBlock;
+        PlayerActionCounteredPlayer = playerActionCounter;
 
-        ((IStaminaSystem)this).ReplenishStaminaModifier = staminaModifierTotal;
+        ReplenishStaminaModifier = staminaModifierTotal;
 
     }
 

@@ -47,7 +47,7 @@ public class GameplayCanvasController : SimulationBehaviour
     [SerializeField] private TextMeshProUGUI toastTextBox;
     [SerializeField] private GameObject toastGameObject;
 
-    private float updateCavnasCooldown = 0.05f;
+    private float updateCanvasCooldown = 0.05f;
     bool playerCardsInitialized = false;
 
     public static GameplayCanvasController Instance { get; private set; }
@@ -133,7 +133,7 @@ public class GameplayCanvasController : SimulationBehaviour
                 currentStaminaText.text = $"YOU have {remainingStamina} stamina left";
             }
 
-            updateCanvasTimestamp = Time.time + updateCavnasCooldown;
+            updateCanvasTimestamp = Time.time + updateCanvasCooldown;
         }
 
         if (Input.GetKeyDown(KeyCode.CapsLock))
@@ -370,11 +370,11 @@ public class GameplayCanvasController : SimulationBehaviour
             return;
         }
         PlayerCardInterfaceController target = null;
-        foreach(var playerCards in playerCards)
+        foreach(var playerCard in playerCards)
         {
-            if(playerCards.AttachedPlayerGridPosition == position)
+            if(playerCard.AttachedPlayerGridPosition == position)
             {
-                target = playerCards;
+                target = playerCard;
                 break;
             }
         }
@@ -391,11 +391,11 @@ public class GameplayCanvasController : SimulationBehaviour
     public void SetPlayerHighlight(GridPosition position, HighlightType highlight)
     {
         PlayerCardInterfaceController target = null;
-        foreach (var playerCards in playerCards)
+        foreach (var playerCard in playerCards)
         {
-            if (playerCards.AttachedPlayerGridPosition == position)
+            if (playerCard.AttachedPlayerGridPosition == position)
             {
-                target = playerCards;
+                target = playerCard;
                 break;
             }
         }
