@@ -86,9 +86,9 @@ public class LobbySettingController : MonoBehaviour
     private void LoadGameMetadata() {
         
         // load metadata and set sliders
-        maxPlayerSlider.value = (float) GameMetadata.maxPlayers;
-        maxRoundSlider.value = (float) GameMetadata.maxRound;
-        maxTimelimitSlider.value = (float) GameMetadata.turnTimeLimit;
+        maxPlayerSlider.value = GameMetadata.maxPlayers;
+        maxRoundSlider.value = GameMetadata.maxRound;
+        maxTimelimitSlider.value = GameMetadata.turnTimeLimit;
 
         // remember current map
         savedMapId = GameMetadata.mapId;
