@@ -37,7 +37,7 @@ public class PlayerUtils
         Player player = new Player(){
             Data = new Dictionary<string, PlayerDataObject>() {
                 {PlayerObjectDataKey.name, CreatePublicData(name)},
-                {PlayerObjectDataKey.role, CreatePublicData((int)role == 0 ? Roles.player : Roles.spectator)},
+                {PlayerObjectDataKey.role, CreatePublicData(role == Role.Player ? Roles.player : Roles.spectator)},
                 {PlayerObjectDataKey.readyStatus, CreatePublicData("No")}
             }
         };
