@@ -63,15 +63,14 @@ public class MapModel
     }
 
     public Map ToGridMap(string id = null) {
-        MapModel _map = this;
         Map map = new Map {
             Id = id == null ? ObjectId.GenerateNewId() : ObjectId.Parse(id),
-            MapName = _map.mapName,
-            Width = _map.width,
-            Height = _map.height
+            MapName = mapName,
+            Width = width,
+            Height = height
         };
 
-        foreach (var obstacle in _map.objectPositions) {
+        foreach (var obstacle in objectPositions) {
             map.ObstaclePositions.Add(new Map_ObstaclePositions { 
                 X = obstacle.x,
                 Y = obstacle.y
