@@ -76,8 +76,8 @@ public class LobbyRepository : MonoBehaviour
                 lobbyUpdateTimer -= Time.deltaTime;
                 if (lobbyUpdateTimer < 0f)
                 {
-                    float joinLobbyTimerMax = 2f;
-                    lobbyUpdateTimer = joinLobbyTimerMax;
+                    float lobbyUpdateTimerMax = 2f;
+                    lobbyUpdateTimer = lobbyUpdateTimerMax;
 
                     joinedLobby = await LobbyService.Instance.GetLobbyAsync(joinedLobby.Id);
 
