@@ -50,7 +50,7 @@ public class TestingMainController : NetworkBehaviour
             return null;
         }
         NetworkObject character = Runner.Spawn(characterPrefab,
-            new Vector3(gp.x * 2, 1, gp.y * 2), 
+            new Vector3(gp.x * GridMakerConstants.cellSize, 1, gp.y * GridMakerConstants.cellSize), 
             Quaternion.identity, 
             pref, 
             (runner, obj) => CharacterControllerInitialize_BeforeSpawn(runner, obj, gp, pref, characterId));
